@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+namespace VstoJira.Api.Interface
+{
+   public interface IAcceptCancelAction
+   {
+      Button AcceptButton { get; }
+      Button CancelButton { get; }
+   }
+}

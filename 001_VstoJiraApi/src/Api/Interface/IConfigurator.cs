@@ -1,0 +1,7 @@
+namespace VstoJira.Api.Interface
+{
+   public interface IConfigurator
+   {
+      Configuration Configuration { get; set; }
+   }
+}

@@ -1,0 +1,33 @@
+using System;
+using dotNETApiForJiraLib.Jira.CreateData;
+using VstoJira.Api.Interface;
+
+namespace VstoJira.Api.Helpers.DataFormatter
+{
+   internal class RequirementsPathDataFormatter : IDataFormatter
+   {
+      public string ConvertToString(object value)
+      {
+         if ( value == null )
+         {
+            return null;
+         }
+         return value.ToString();
+      }
+
+      public object ExcelFormat => "@";
+
+      public object ConvertFromString(string value)
+      {
+         if ( !String.IsNullOrWhiteSpace(value) )
+         {
+            return value;
+         }
+
+         return null;
+      }
+
+      public CreateIssue.WrapMode FieldWrapMode => CreateIssue.WrapMode.None;
+      public CreateIssue.WrapMode ValueWrapMode => CreateIssue.WrapMode.None;
+   }
+}

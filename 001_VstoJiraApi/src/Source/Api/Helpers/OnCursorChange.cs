@@ -1,0 +1,6 @@
+namespace VstoJira.Api.Helpers
+{
+   public delegate void OnCursorChange();
+
+   public delegate void SwitchLanguangeEvent(SwitchlanguageEventArgs eventArgs);
+}

@@ -1,0 +1,11 @@
+namespace VstoJira.Api.Helpers.Validators
+{
+   public enum Validationstatus
+   {
+      Ok,
+      FatalError,
+      Error,
+      Warning,
+      Unknown
+   } 
+}

@@ -1,0 +1,8 @@
+namespace VstoJira.Api.Interface
+{
+   public interface IAppDataProvider
+   {
+      string GetConfigPath();
+      string GetInstallPath();
+   }
+}

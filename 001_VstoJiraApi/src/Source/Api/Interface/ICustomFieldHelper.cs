@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using VstoJira.Api.JiraModels;
+
+namespace VstoJira.Api.Interface
+{
+	public interface ICustomFieldHelper
+	{
+		Task<JiraIssueFieldDefinitions> GetCustomFieldsAsync();
+	}
+}

@@ -1,0 +1,16 @@
+namespace dotNETApiForJiraLib.Jira.Data
+{
+	/// <summary>
+	/// Data class that represents a logged in users share permission creation specification.
+	/// </summary>
+	/// <seealso href="https://docs.atlassian.com/software/jira/docs/api/REST/7.2.2/#api/2/filter-addSharePermission" />
+	public class FilterLoggedinSharePermission : FilterSharePermission
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="FilterLoggedinSharePermission"/> class.
+		/// </summary>
+		public FilterLoggedinSharePermission()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace VstoJira.Api.JiraRestServices
+{
+    public class VersionCheckResult
+    {
+        public string Version {get;set;}
+        public bool? ActiveLicense { get; set; }        
+    }
+}

@@ -1,0 +1,7 @@
+namespace VstoJira.Api.Interface
+{
+    public interface IJiraServerVersionService
+    {
+        string GetServerDeploymentType(string baseURL);
+    }
+}

@@ -1,0 +1,7 @@
+namespace VstoJira.Api.Interface
+{
+    public interface INetworkConnectivityHelper
+    {
+        bool StringIsValidUrl(string url);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace VstoJira.Api.Interface
+{
+    public interface IWindowHelper
+    {
+        IWin32Window Window { get; }
+    }
+}

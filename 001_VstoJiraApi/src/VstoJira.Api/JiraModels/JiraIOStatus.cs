@@ -1,0 +1,11 @@
+namespace VstoJira.Api.JiraModels
+{
+    public enum JiraIOStatus
+    {
+        Unknown,
+        Error,
+        Completed,
+        Incomplete,
+        NoAction
+    }
+}

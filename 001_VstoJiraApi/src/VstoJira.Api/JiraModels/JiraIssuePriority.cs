@@ -1,0 +1,10 @@
+namespace VstoJira.Api.JiraModels
+{
+    public class JiraIssuePriority
+    {
+        public string name { get; set; }
+        public JiraIssuePriority()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VstoJira.Api.Models
+{
+    public enum JiraServiceResultStatus
+    {
+        Unknown,
+        Successful,
+        Failed,
+        Empty
+    }
+}

@@ -1,0 +1,10 @@
+namespace VstoJira.Plugin.Models
+{
+    public enum LoadDataConfigurationType : byte
+    {
+        None,
+        Project,
+        Filter,
+        Jql
+    }
+}

@@ -1,0 +1,9 @@
+using VstoJira.Plugin.Excel.Api;
+
+namespace VstoJira.Plugin.Excel.Api
+{
+    public interface IWizardPageManagerFormSettings<out T>
+    {
+        T Result { get; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace VstoJira.Plugin.Excel.Controls.Base
+{
+    public delegate void OnCompleteChanged();
+}
