@@ -417,11 +417,15 @@ namespace JiraServer
                 changes.Add(Tuple.Create(p.Name, "set", p.Value));
             foreach (var p in (body?["update"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
             {
+                var sets = new JArray();
                 foreach (var op in p.Value is JArray a ? a.Cast<JToken>() : new[] { p.Value })
                 {
                     var opProp = (op as JObject)?.Properties().FirstOrDefault(x => x.Name == "set" || x.Name == "add" || x.Name == "remove");
-                    changes.Add(opProp != null ? Tuple.Create(p.Name, opProp.Name, opProp.Value) : Tuple.Create(p.Name, "set", op));
+                    if (opProp == null || opProp.Name == "set") sets.Add(opProp != null ? opProp.Value : op);
+                    else changes.Add(Tuple.Create(p.Name, opProp.Name, opProp.Value));
                 }
+                // several "set" operations on one field set it to all their values
+                if (sets.Count > 0) changes.Insert(0, Tuple.Create(p.Name, "set", sets.Count == 1 ? sets[0] : sets));
             }
             foreach (var change in changes)
             {

@@ -20,12 +20,20 @@ namespace dotNETApiForJiraLib.Jira.Analyse
         /// <exception cref="ArgumentNullException"><paramref name="node"/> is <c>null</c>.</exception>
         public static User AnalyseUser(XmlNode node)
         {
+            return AnalyseUser(node, false);
+        }
+
+        /// <summary>
+        /// As <see cref="AnalyseUser(XmlNode)"/>; a Cloud user is named by its accountId.
+        /// </summary>
+        public static User AnalyseUser(XmlNode node, bool isCloud)
+        {
             if (node == null)
             {
                 throw new ArgumentNullException("node");
             }
 
-            XmlNode xmlName = node.SelectSingleNode("name");
+            XmlNode xmlName = node.SelectSingleNode(isCloud ? "accountId" : "name");
             if (xmlName == null)
             {
                 return null;

@@ -41,6 +41,8 @@ namespace dotNETApiForJiraLib.Jira
 		private const string cPathUser = @"rest/api/2/user";
 		private const string cPathVersion = @"rest/api/2/version";
 		private const string cPathComponent = @"rest/api/2/component";
+		private const string cPathSuggestions = @"rest/api/2/jql/autocompletedata/suggestions";
+		private const string cConfluenceApplicationType = "com.atlassian.confluence";
 		#endregion constants
 
 		/// <summary>
@@ -1377,6 +1379,134 @@ namespace dotNETApiForJiraLib.Jira
                 .ContinueWith(tXDoc =>
                     UserAnalyser.AnalyseUser(tXDoc.Result.SelectSingleNode("atlassian/data")));
         }
+
+		/// <summary>
+		/// gets issue comments from the given position on; the result names the issue
+		/// </summary>
+		/// <param name="issueIdOrKey">id or key of the issue</param>
+		/// <param name="startAt">index of the first comment</param>
+		/// <param name="isCloud">whether the server is a Jira Cloud</param>
+		/// <returns>issue comments</returns>
+		public Task<CommentsResult> GetIssueCommentsAsync(string issueIdOrKey, int startAt, bool isCloud)
+		{
+			if (string.IsNullOrWhiteSpace(issueIdOrKey))
+				throw new ArgumentException("issueIdOrKey");
+			var relativeUrl = $"{cPathIssue}/{issueIdOrKey}/comment?startAt={startAt}";
+			return GetClient()
+				.ExecuteAsync(Atlassian.Client.Method.GET, new Uri(_baseUrl, relativeUrl))
+				.ContinueWith(tPair => JsonStreamToXml.ConvertToXmlDocument(tPair.Result.Key, tPair.Result.Value))
+				.ContinueWith(tXDoc =>
+				{
+					var result = CommentAnalyser.Analyse(tXDoc.Result);
+					result.IssueKey = issueIdOrKey;
+					return result;
+				});
+		}
+
+		/// <summary>
+		/// gets the remote links of an issue, split into web links and Confluence links
+		/// </summary>
+		/// <param name="issueIdOrKey">id or key of the issue</param>
+		/// <returns>the links</returns>
+		public Task<RemoteLink> GetIssueWebLinksAsync(string issueIdOrKey)
+		{
+			return GetClient()
+				.ExecuteAsync(Atlassian.Client.Method.GET, new Uri(_baseUrl, UrlForRemoteLink(issueIdOrKey, null)))
+				.ContinueWith(tPair => JsonStreamToXml.ConvertToXmlDocument(tPair.Result.Key, tPair.Result.Value))
+				.ContinueWith(tXDoc =>
+				{
+					var links = tXDoc.Result.SelectNodes("atlassian/data").Cast<XmlNode>().Select(IssueWebLinkAnalyser.Analyse).ToList();
+					return new RemoteLink
+					{
+						WebLinks = links.Where(l => l.Type != cConfluenceApplicationType).ToList(),
+						ConfluenceLinks = links.Where(l => l.Type == cConfluenceApplicationType).ToList()
+					};
+				});
+		}
+
+		/// <summary>
+		/// adds a remote link to an issue
+		/// </summary>
+		/// <param name="issueIdOrKey">id or key of the issue</param>
+		/// <param name="link">the link</param>
+		/// <param name="isConfluenceLink">whether the link is a Confluence page</param>
+		/// <returns>result of the task</returns>
+		public Task AddIssueWebLinkAsync(string issueIdOrKey, IssueWebLink link, bool isConfluenceLink)
+		{
+			return SendIssueWebLinkAsync(Atlassian.Client.Method.POST, issueIdOrKey, null, link, isConfluenceLink);
+		}
+
+		/// <summary>
+		/// changes a remote link of an issue
+		/// </summary>
+		/// <param name="issueIdOrKey">id or key of the issue</param>
+		/// <param name="link">the link, with its id</param>
+		/// <param name="isConfluenceLink">whether the link is a Confluence page</param>
+		/// <returns>result of the task</returns>
+		public Task UpdateIssueWebLinkAsync(string issueIdOrKey, IssueWebLink link, bool isConfluenceLink)
+		{
+			if (link == null)
+				throw new ArgumentNullException("link");
+			return SendIssueWebLinkAsync(Atlassian.Client.Method.PUT, issueIdOrKey, link.Id, link, isConfluenceLink);
+		}
+
+		/// <summary>
+		/// deletes a remote link of an issue
+		/// </summary>
+		/// <param name="issueIdOrKey">id or key of the issue</param>
+		/// <param name="linkId">id of the link</param>
+		/// <returns>result of the task</returns>
+		public Task DeleteIssueWebLinkAsync(string issueIdOrKey, string linkId)
+		{
+			if (string.IsNullOrWhiteSpace(linkId))
+				throw new ArgumentException("linkId");
+			return GetClient()
+				.ExecuteAsync(Atlassian.Client.Method.DELETE, new Uri(_baseUrl, UrlForRemoteLink(issueIdOrKey, linkId)))
+				.ContinueWith(tPair => JsonStreamToXml.ConvertToXmlDocument(tPair.Result.Key, tPair.Result.Value));
+		}
+
+		private Task SendIssueWebLinkAsync(Atlassian.Client.Method method, string issueIdOrKey, string linkId, IssueWebLink link, bool isConfluenceLink)
+		{
+			if (link == null)
+				throw new ArgumentNullException("link");
+			return GetClient()
+				.ExecuteAsync(method, new Uri(_baseUrl, UrlForRemoteLink(issueIdOrKey, linkId)), IssueWebLinkTransformer.CreateIssueWebLink(link, isConfluenceLink))
+				.ContinueWith(tPair => JsonStreamToXml.ConvertToXmlDocument(tPair.Result.Key, tPair.Result.Value));
+		}
+
+		private static string UrlForRemoteLink(string issueIdOrKey, string linkId)
+		{
+			if (string.IsNullOrWhiteSpace(issueIdOrKey))
+				throw new ArgumentException("issueIdOrKey");
+			return string.IsNullOrEmpty(linkId) ? $"{cPathIssue}/{issueIdOrKey}/remotelink" : $"{cPathIssue}/{issueIdOrKey}/remotelink/{linkId}";
+		}
+
+		/// <summary>
+		/// gets the labels in use, as the JQL auto completion suggests them
+		/// </summary>
+		/// <returns>the labels</returns>
+		public Task<IEnumerable<Labels>> GetLabelsAsync()
+		{
+			return GetSuggestionsAsync("fieldName=labels");
+		}
+
+		/// <summary>
+		/// gets the users the JQL auto completion suggests as assignee for the text typed
+		/// </summary>
+		/// <param name="query">the text typed</param>
+		/// <returns>the suggested users</returns>
+		public Task<IEnumerable<Labels>> GetAssingneeListsAsync(string query)
+		{
+			return GetSuggestionsAsync("fieldName=assignee&fieldValue=" + System.Web.HttpUtility.UrlEncode(query ?? string.Empty));
+		}
+
+		private Task<IEnumerable<Labels>> GetSuggestionsAsync(string query)
+		{
+			return GetClient()
+				.ExecuteAsync(Atlassian.Client.Method.GET, new Uri(_baseUrl, cPathSuggestions + "?" + query))
+				.ContinueWith(tPair => JsonStreamToXml.ConvertToXmlDocument(tPair.Result.Key, tPair.Result.Value))
+				.ContinueWith(tXDoc => LabelAnalyser.AnalyseLabels(tXDoc.Result));
+		}
 
 		/// <summary>
 		/// calles any JIRA API through received URL expecting XML response

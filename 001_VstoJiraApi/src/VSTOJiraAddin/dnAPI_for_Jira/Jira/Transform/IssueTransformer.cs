@@ -253,6 +253,9 @@ namespace dotNETApiForJiraLib.Jira.Transform
 					case CreateData.CreateIssue.WrapMode.Value:
 						wrapName = "value";
 						break;
+					case CreateData.CreateIssue.WrapMode.AccountId:
+						wrapName = "accountId";
+						break;
 					default:
 						throw new ArgumentException($"unhandled wrap mode {fieldValue.Mode}");
 				}

@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+
+namespace dotNETApiForJiraLib.Jira.Data
+{
+    /// <summary>
+    /// A value made of parts: the items of an array field, or the properties of a JSON object
+    /// (then <see cref="FieldValue.Value"/> is its main text: value, name, key or id).
+    /// </summary>
+    public class FieldComplexValue : FieldValue
+    {
+        private readonly List<FieldValue> _values = new List<FieldValue>();
+
+        public FieldComplexValue(Field field) : base(field, null)
+        {
+        }
+
+        public IEnumerable<FieldValue> Values
+        {
+            get { return _values; }
+        }
+
+        internal void Add(FieldValue value)
+        {
+            _values.Add(value);
+        }
+    }
+}
