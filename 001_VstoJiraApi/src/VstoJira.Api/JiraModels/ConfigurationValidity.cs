@@ -5,12 +5,12 @@ namespace VstoJira.Api.JiraModels
     public enum ConfigurationValidity
     {
         [Description("Insufficient parameters")]
-        NotValid,
+        Insufficient,
 
         [Description("Valid")]
-        Valid,
+        AllGood,
 
         [Description("Missing Password")]
-        MissingPassword
+        NoPassword
     }
 }
