@@ -2,7 +2,6 @@ using log4net;
 using System;
 using StructureMap;
 using System.IO;
-using VstoJira.Api.R4JServerAPIv2;
 
 namespace VstoJira.Api.IoC
 {
@@ -62,7 +61,6 @@ namespace VstoJira.Api.IoC
             For<Interface.ICursorHelper>().Use<Helpers.CursorHelper>().Singleton();
             For<Interface.IWindowHelper>().Use<Helpers.WindowHelper>();
             For<Interface.ILanguageHelper>().Use<Helpers.LanguageHelper>().Singleton();
-            For<Interface.IR4JServerApiv2CallsService>().Use<R4JServerAPIv2CallsService>().Singleton();
             For<Helpers.JiraModels.JiraIssueFieldsHelper>().Use<Helpers.JiraModels.JiraIssueFieldsHelper>().Singleton();
             For<Helpers.PropertyHelper>().Use<Helpers.PropertyHelper>();
 

@@ -156,9 +156,13 @@ namespace VstoJira.Api.Helpers
             _serializer.Save(_appDataProvider.GetConfigPath(), stored);
         }
 
-        /// <summary>Loads the connection used last into the session and returns the session's configuration.</summary>
+        /// <summary>The session's configuration; while the session has no connection yet, the one used last is loaded into it.</summary>
         public Configuration LoadConfig()
         {
+            if (!string.IsNullOrWhiteSpace(_current.JiraServer) && !string.IsNullOrWhiteSpace(_current.User))
+            {
+                return _current;
+            }
             var configurations = LoadConfigurations();
             int index = GetIndexOfLastUsed(configurations);
             if (index >= 0)

@@ -19,5 +19,9 @@ namespace VstoJira.Api.Interface
       int GetIndexOfLastUsedConfiguration();
       void SetLastUsed(List<Configuration> configurations, int index = 0);
       bool DoesConfigAlreadyExist(Configuration newConfig, List<Configuration> configurations);
+      Configuration GetCurrentlySelectedConfigurationFromSession();
+      bool GetIsCloudConnection();
+      string FormatServerInfo(Dictionary<string, object> serverInfo);
+      ConfigurationValidity CheckCurrentConfigurationFieldsValidity();
    }
 }

@@ -1,5 +1,4 @@
 using VstoJira.Api.Interface;
-using VstoJira.Api.OldCode;
 using dotNETApiForJiraLib.Jira.CreateData;
 
 namespace VstoJira.Api.Helpers.DataFormatter

@@ -2,7 +2,6 @@ using System.Xml.Serialization;
 using Newtonsoft.Json;
 using VstoJira.Api.JiraRestServices;
 using VstoJira.Api.Interface;
-using VstoJira.Api.Helpers.DataValidator;
 
 namespace VstoJira.Api.JiraModels
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using dotNETApiForJiraLib;
 using VstoJira.Api.Helpers.DataFormatter;
-using VstoJira.Api.Helpers.DataValidator;
 using VstoJira.Api.Interface;
 
 namespace VstoJira.Api.JiraModels
