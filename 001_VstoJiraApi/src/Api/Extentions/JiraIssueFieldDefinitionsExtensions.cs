@@ -25,7 +25,7 @@ namespace VstoJira.Api.Extentions
          return finallyIsContained;
       }
 
-      public static bool ContainsNewComment(List<string> definitions, RequirementPathToExportConfigurationDefinitions pathToExportConfiguration, out string comment)
+      public static bool ContainsNewComment(this List<string> definitions, RequirementPathToExportConfigurationDefinitions pathToExportConfiguration, out string comment)
       {
          var containsNewComment = definitions.Contains("New Comment") ? 1 : 0;
 
@@ -39,6 +39,26 @@ namespace VstoJira.Api.Extentions
             comment = string.Empty;
             return containsNewComment != 0;
          }
+      }
+
+      public static bool ContainsTestSteps(this List<JiraIssueFieldDefinition> definitions, List<string> fields)
+      {
+         return fields != null && definitions.Any(o => o.FieldType == FieldType.TestStepField && fields.Contains(o.FieldName));
+      }
+
+      public static bool ContainsWebLinks(this List<JiraIssueFieldDefinition> definitions, List<string> fields)
+      {
+         return ContainsFieldPath(definitions, fields, "weblinks");
+      }
+
+      public static bool ContainsConfluenceLinks(this List<JiraIssueFieldDefinition> definitions, List<string> fields)
+      {
+         return ContainsFieldPath(definitions, fields, "confluencelinks");
+      }
+
+      private static bool ContainsFieldPath(List<JiraIssueFieldDefinition> definitions, List<string> fields, string fieldPath)
+      {
+         return fields != null && definitions.Any(o => o.FieldPath == fieldPath && fields.Contains(o.FieldName));
       }
 
       public static List<JiraIssueFieldDefinition> ExcludeTracesAndRequirementPath(this List<JiraIssueFieldDefinition> definitions)

@@ -7,5 +7,7 @@ namespace VstoJira.Api.Interface
     public interface IJiraRestProjectService
     {
         Task<List<JiraProjectSummary>> GetProjectSummaryListAsync();
+
+        Task<Dictionary<string, string>> GetActiveProjectsInR4J();
     }
 }

@@ -1,4 +1,4 @@
-using dotNETApiForJiraLib.Jira.Client;
+using static dotNETApiForJiraLib.Jira.Client;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using VstoJira.Api.JiraModels;

@@ -20,6 +20,9 @@ namespace VstoJira.Api.JiraModels
         RequiredKey,
 
         [Description("Requirement Path")]
-        RequirementPath
+        RequirementPath,
+
+        [Description("Test Step")]
+        TestStepField
     }
 }

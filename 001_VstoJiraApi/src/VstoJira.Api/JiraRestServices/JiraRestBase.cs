@@ -42,6 +42,14 @@ namespace VstoJira.Api.JiraRestServices
             _logBase = log;
         }
 
+        /// <summary>
+        /// Takes the configuration of the session from the configuration helper.
+        /// </summary>
+        protected JiraRestBase(ILanguageHelper languageHelper, IConfigurationHelper configurationHelper, ILog log)
+            : this(configurationHelper?.GetCurrentlySelectedConfigurationFromSession(), languageHelper, configurationHelper, log)
+        {
+        }
+
         protected void WriteRequestToLog(string httpMethod, string url, string data = null)
         {
             string dataInfo = (data != null) ? string.Format("\r\n Data: {0}", data) : "";

@@ -5,8 +5,6 @@ using VstoJira.Api.Interface;
 using VstoJira.Api.IoC;
 using VstoJira.Api.JiraModels;
 using VstoJira.Api.Models;
-using VstoJira.Api.Models.Dto;
-using VstoJira.Api.OldCode;
 
 namespace VstoJira.Api.Helpers.Tools
 {

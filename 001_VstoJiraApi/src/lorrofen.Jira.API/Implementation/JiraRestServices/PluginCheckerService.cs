@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using VstoJira.Api.Interface;
 using VstoJira.Api.JiraModels;
-using VstoJira.Api.JiraRestModels.FieldDefinition;
 using Client = dotNETApiForJiraLib.Jira.Client;
 using System.Windows.Forms;
 using Version = System.Version;
@@ -76,13 +75,14 @@ namespace VstoJira.Api.JiraRestServices
         /// <summary>
         /// Check for valid plugin.
         /// </summary>
+        /// <param name="stopOnValid">Stop at the first plugin with a valid license; false asks every plugin.</param>
         /// <returns>True if valid plugin found.</returns>
-        public bool CheckForValidPlugin()
+        public bool CheckForValidPlugin(bool stopOnValid = true)
         {
             List<PluginResult> results;
             try
             {
-                 results = GetPluginList(CreateLib4JClient(), true);
+                 results = GetPluginList(CreateLib4JClient(), stopOnValid);
             }
             catch (System.Net.WebException e) {
                 DisplayErrorMessage(_languageHelper.GetString("ConnectionError"), e.Message);
@@ -108,7 +108,7 @@ namespace VstoJira.Api.JiraRestServices
 
             //get r4j -> if license or version is not valid -> delete field requirement path
             PluginResult r4jResult = results.FirstOrDefault(x => x.Name == "r4j" && !ExcludeReqPathForOlderVersions(x.Version));
-            if (r4jResult == null || !r4jResult.ValidLicense)
+            if (r4jResult.Name == null || !r4jResult.ValidLicense)
             {
                 DeleteRequirementsPathFromFieldDefinition();
             }
@@ -145,6 +145,28 @@ namespace VstoJira.Api.JiraRestServices
             return resultDict;
         }
         /// <summary>
+        /// Checks the connection with the given configuration and reads the installed plugins: their versions
+        /// are recorded on the configuration, and their versions and license states are returned as server info.
+        /// </summary>
+        /// <returns>An error with the messages when the server cannot be reached or refuses the credentials.</returns>
+        public Helpers.Validators.ValidationResult ValidatePlugins(Configuration configuration, bool includeR4J, string deploymentType, bool includeT4J, out Dictionary<string, object> serverInfo)
+        {
+            var result = new Helpers.Validators.ValidationResult();
+            serverInfo = null;
+            try
+            {
+                serverInfo = GetPlugins(configuration);
+                configuration.ServerInfo = serverInfo;
+            }
+            catch (System.Net.WebException e)
+            {
+                result.Status = Helpers.Validators.Validationstatus.Error;
+                result.Messages.Add(e.Message);
+            }
+            return result;
+        }
+
+        /// <summary>
         /// Returns a list of all plugins found on the server with their corresponding version and license status.
         /// </summary>
         /// <param name="client">the discovered Jira client</param>
@@ -170,6 +192,10 @@ namespace VstoJira.Api.JiraRestServices
                 if (plugin.Name == "r4j")
                 {
                     this.SaveR4JVersion(version);
+                }
+                if (plugin.Name == "t4j")
+                {
+                    this.Configuration.T4JVersion = Version.TryParse(version.Split('-')[0], out Version t4jVersion) ? t4jVersion : null;
                 }
 
 

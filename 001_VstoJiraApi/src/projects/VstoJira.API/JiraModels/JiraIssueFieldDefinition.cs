@@ -13,6 +13,9 @@ namespace VstoJira.Api.JiraModels
         public string FieldPath { get; set; }
         public bool IncludeInRequest { get; set; }
         public FieldType FieldType { get; set; }
+
+        /// <summary>The field is a custom field of the server.</summary>
+        public bool IsCustom { get; set; }
         public override string ToString()
         {
             return FieldName;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using dotNETApiForJiraLib;
 using VstoJira.Api.Helpers.DataFormatter;
 using VstoJira.Api.Interface;
@@ -202,6 +203,64 @@ namespace VstoJira.Api.JiraModels
                 FieldPath = "requirementPath",
                 DataFormatter = new RequirementsPathDataFormatter(),
             });
+            this.Add(new JiraIssueFieldDefinition()
+            {
+                FieldType = FieldType.RequirementPath,
+                IncludeInRequest = false,
+                FieldName = "Requirement Path(split - up)",
+                FieldPath = "requirementPathSplit",
+                DataFormatter = new RequirementsPathDataFormatter(),
+            });
+            this.Add(new JiraIssueFieldDefinition()
+            {
+                FieldType = FieldType.Traces,
+                IncludeInRequest = false,
+                FieldName = "Web Links",
+                FieldPath = "weblinks",
+                DataFormatter = new WebLinkDataFormatter(),
+            });
+            this.Add(new JiraIssueFieldDefinition()
+            {
+                FieldType = FieldType.Traces,
+                IncludeInRequest = false,
+                FieldName = "Confluence Links",
+                FieldPath = "confluencelinks",
+                DataFormatter = new WebLinkDataFormatter(),
+            });
+            this.Add(new JiraIssueFieldDefinition()
+            {
+                FieldType = FieldType.ReadOnly,
+                IncludeInRequest = false,
+                FieldName = "Comments",
+                FieldPath = "Comments",
+                DataFormatter = new StringDataFormatter(),
+            });
+            foreach (var testStepField in new[] { "Name", "Description", "Expected Result" })
+            {
+                this.Add(new JiraIssueFieldDefinition()
+                {
+                    FieldType = FieldType.TestStepField,
+                    IncludeInRequest = false,
+                    FieldName = "Test Step " + testStepField,
+                    FieldPath = "TestStep" + testStepField.Replace(" ", string.Empty),
+                    DataFormatter = new StringDataFormatter(),
+                });
+            }
+        }
+
+        /// <summary>
+        /// The definitions for the connection's kind of server: Jira Cloud names users by their account id.
+        /// </summary>
+        public JiraIssueFieldDefinitions(bool isCloud) : this()
+        {
+            if (isCloud)
+            {
+                foreach (var userField in this.Where(o => o.FieldPath == "assignee.name" || o.FieldPath == "reporter.name"))
+                {
+                    userField.FieldPath = userField.FieldPath.Replace(".name", ".accountId");
+                    userField.DataFormatter = new AssigneeDataFormatter();
+                }
+            }
         }
     }
 }

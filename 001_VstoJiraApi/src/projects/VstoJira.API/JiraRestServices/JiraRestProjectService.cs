@@ -9,9 +9,6 @@ using VstoJira.Api.Extentions;
 using VstoJira.Api.Interface;
 using VstoJira.Api.JiraModels;
 using log4net;
-using dotNETApiForJiraLib.Exceptions;
-using dotNETApiForJiraLib.Jira.Constants;
-using dotNETApiForJiraLib.Jira.Data.Query;
 using VstoJira.Api.Helpers.DataFormatter;
 using VstoJira.Api.Models;
 
@@ -59,6 +56,22 @@ namespace VstoJira.Api.JiraRestServices
                     list.Add(ps);
                 }
                 return list;
+            });
+        }
+
+        /// <summary>
+        /// Gets the projects that have a requirements tree in R4J: project key to project name
+        /// </summary>
+        public Task<Dictionary<string, string>> GetActiveProjectsInR4J()
+        {
+            return GenericRequestForXmlAsync(dotNETApiForJiraLib.Jira.Client.Method.GET, "rest/com.easesolutions.jira.plugins.requirements/1.0/projects").ContinueWith(t =>
+            {
+                var projects = new Dictionary<string, string>();
+                foreach (System.Xml.XmlNode project in t.Result.SelectNodes("atlassian/data"))
+                {
+                    projects[project.SelectSingleNode("prjKey")?.InnerText ?? string.Empty] = project.SelectSingleNode("prjName")?.InnerText;
+                }
+                return projects;
             });
         }
 

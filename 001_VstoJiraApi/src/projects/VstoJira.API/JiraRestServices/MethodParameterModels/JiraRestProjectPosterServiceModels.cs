@@ -4,10 +4,7 @@ using VstoJira.Api.Interface;
 using VstoJira.Api.JiraModels;
 using VstoJira.Models;
 using dotNETApiForJiraLib.Jira.Data;
-using dotNETApiForJiraLib.Utilities;
-using dotNETApiForJiraLib.Jira.Data.FieldDefinitions;
 using VstoJira.Api.JiraRestServices;
-using dotNETApiForJiraLib.Jira.Data.Add;
 using VstoJira.Api.JiraRestServices.MethodParameterModels;
 using System.Threading.Tasks;
 

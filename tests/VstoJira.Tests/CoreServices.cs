@@ -1,0 +1,46 @@
+using System.Threading;
+using log4net;
+using VstoJira.Api;
+using VstoJira.Api.Helpers;
+using VstoJira.Api.Interface;
+using VstoJira.Api.JiraModels;
+using VstoJira.Api.JiraRestServices;
+
+namespace VstoJira.Tests
+{
+    /// <summary>The core services built the way the add-in's registry builds them, for a connection to the stand-in.</summary>
+    public class CoreServices
+    {
+        public CoreServices(JiraStandInFixture jira, string password = JiraStandInFixture.Password)
+        {
+            Configuration = new Configuration { ConfigurationName = "stand-in", JiraServer = jira.Server.BaseUrl, User = JiraStandInFixture.User, Password = password };
+            ConfigurationHelper = new ConfigurationHelper(Configuration, null, null, null);
+            FieldDefinitions = new JiraIssueFieldDefinitions();
+            TreeService = new LorrofenRequirementTreeService(Log, Configuration, Language, FieldDefinitions, ConfigurationHelper);
+            ProjectService = new JiraRestProjectService(Log, Configuration, Language, ConfigurationHelper);
+            IssueService = new JiraRestIssueService(Log, Configuration, Language, ConfigurationHelper, FieldDefinitions, TreeService, ProjectService);
+        }
+
+        public ILog Log { get; } = LogManager.GetLogger("tests");
+        public LanguageHelper Language { get; } = new LanguageHelper();
+        public Configuration Configuration { get; }
+        public ConfigurationHelper ConfigurationHelper { get; }
+        public JiraIssueFieldDefinitions FieldDefinitions { get; }
+        public LorrofenRequirementTreeService TreeService { get; }
+        public JiraRestProjectService ProjectService { get; }
+        public JiraRestIssueService IssueService { get; }
+    }
+
+    /// <summary>A progress updater that only counts and can be cancelled.</summary>
+    public class TestProgressUpdater : IProgressUpdater
+    {
+        public bool DisableCancelButton { get; set; }
+        public bool IsCancelled { get; set; }
+        public void CloseUpdater() { }
+        public void ShowUpdater() { }
+        public void UpdateProgress(int current, int max, string msg, bool customMsg = false, bool delay = true) { }
+        public void UpdateProgressTask(int max, string msg, bool customMsg = false, bool delay = true) { }
+        public void ShowDefaultCursor() { }
+        public CancellationToken CreateNewCancelToken() => CancellationToken.None;
+    }
+}
