@@ -79,5 +79,14 @@ namespace VstoJira.Tests.Services
             Assert.Equal("[Login spec|https://example.org/spec/login]", links["TP-1"].WebLinksString["TP-1"]);
             Assert.Equal(string.Empty, links["TP-3"].WebLinksString["TP-3"]);
         }
+
+        [Fact]
+        public void TestStepsAreRead()
+        {
+            var steps = new JiraRestT4JService(_services.ConfigurationHelper, _services.Log).GetTestStepsAsync("TP", "TP-4", 2).Result;
+            Assert.Equal(new[] { "Open the login page", "Log in" }, steps.Select(s => s.Name));
+            Assert.Equal("The dashboard is shown", steps[1].ExpectedResult);
+            Assert.Equal(10801, steps[1].Id);
+        }
     }
 }
