@@ -40,7 +40,7 @@ namespace JiraServer
             public string this[int group] => Uri.UnescapeDataString(Match.Groups[group].Value);
         }
 
-        private readonly HttpListener _listener = new HttpListener();
+        private TcpListener _listener;
         private readonly List<Tuple<string, Regex, Func<Request, object>>> _routes = new List<Tuple<string, Regex, Func<Request, object>>>();
         private readonly object _lock = new object();
         private readonly JObject _state;
@@ -63,23 +63,16 @@ namespace JiraServer
         /// <summary>Starts on 127.0.0.1 at the given port, or at a free port when port is 0.</summary>
         public JiraStandIn Start(int port = 0)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            BaseUrl = $"http://127.0.0.1:{port}/";
-            _listener.Prefixes.Add(BaseUrl);
+            _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
+            BaseUrl = $"http://127.0.0.1:{((IPEndPoint)_listener.LocalEndpoint).Port}/";
             new Thread(Loop) { IsBackground = true }.Start();
             return this;
         }
 
         public void Dispose()
         {
-            try { _listener.Stop(); } catch (ObjectDisposedException) { }
+            _listener.Stop();
         }
 
         /// <summary>The stored issue with this key (for a look at the state).</summary>
@@ -90,35 +83,79 @@ namespace JiraServer
 
         private void Loop()
         {
-            while (_listener.IsListening)
+            while (true)
             {
-                HttpListenerContext ctx;
-                try { ctx = _listener.GetContext(); }
+                TcpClient connection;
+                try { connection = _listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+                ThreadPool.QueueUserWorkItem(_ => Serve(connection));
             }
         }
 
-        private void Handle(HttpListenerContext ctx)
+        /// <summary>One HTTP/1.1 exchange a connection: request line, headers, a body of Content-Length bytes (none without it).</summary>
+        private void Serve(TcpClient connection)
+        {
+            using (connection)
+            using (var stream = connection.GetStream())
+            {
+                try
+                {
+                    var target = ReadLine(stream).Split(' ');
+                    var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    for (var line = ReadLine(stream); line.Length > 0; line = ReadLine(stream))
+                    {
+                        int colon = line.IndexOf(':');
+                        if (colon > 0) headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+                    }
+                    string length;
+                    var body = new byte[headers.TryGetValue("Content-Length", out length) ? int.Parse(length) : 0];
+                    for (int read = 0; read < body.Length;)
+                    {
+                        int n = stream.Read(body, read, body.Length - read);
+                        if (n <= 0) break;
+                        read += n;
+                    }
+                    string authorization;
+                    headers.TryGetValue("Authorization", out authorization);
+                    var response = Handle(target[0], target[1], authorization, Encoding.UTF8.GetString(body));
+                    var bytes = Encoding.UTF8.GetBytes(response.Item2);
+                    var head = $"HTTP/1.1 {response.Item1} {(response.Item1 < 300 ? "OK" : "Error")}\r\nContent-Type: application/json;charset=UTF-8\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n";
+                    var headBytes = Encoding.ASCII.GetBytes(head);
+                    stream.Write(headBytes, 0, headBytes.Length);
+                    stream.Write(bytes, 0, bytes.Length);
+                }
+                catch (Exception) { }
+            }
+        }
+
+        private static string ReadLine(Stream stream)
+        {
+            var line = new StringBuilder();
+            for (int b = stream.ReadByte(); b >= 0 && b != '\n'; b = stream.ReadByte())
+                if (b != '\r') line.Append((char)b);
+            return line.ToString();
+        }
+
+        private Tuple<int, string> Handle(string method, string target, string authorization, string text)
         {
             int status = 200;
             string body = "";
             try
             {
+                int query = target.IndexOf('?');
                 var req = new Request
                 {
-                    Method = ctx.Request.HttpMethod,
-                    Path = ctx.Request.Url.AbsolutePath.TrimStart('/'),
-                    Query = HttpUtility.ParseQueryString(ctx.Request.Url.Query)
+                    Method = method,
+                    Path = (query < 0 ? target : target.Substring(0, query)).TrimStart('/'),
+                    Query = HttpUtility.ParseQueryString(query < 0 ? "" : target.Substring(query + 1))
                 };
-                req.User = Authenticate(ctx.Request.Headers["Authorization"]);
+                req.User = Authenticate(authorization);
                 if (req.User == null)
                 {
                     status = 401;
                 }
                 else
                 {
-                    string text = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
                     req.Body = string.IsNullOrWhiteSpace(text) ? null : JToken.Parse(text);
                     var route = _routes.FirstOrDefault(r => r.Item1 == req.Method && (req.Match = r.Item2.Match(req.Path)).Success);
                     if (route == null) throw new JiraError(404, "Not found: " + req.Method + " " + req.Path);
@@ -132,16 +169,7 @@ namespace JiraServer
             catch (JiraError e) { status = e.Status; body = e.Body.ToString(); }
             catch (JqlException e) { status = 400; body = new JiraError(400, e.Message).Body.ToString(); }
             catch (Exception e) { status = 500; body = new JiraError(500, e.Message).Body.ToString(); }
-            try
-            {
-                ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = "application/json;charset=UTF-8";
-                var bytes = Encoding.UTF8.GetBytes(body);
-                ctx.Response.ContentLength64 = bytes.Length;
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
-            }
-            catch (Exception) { }
+            return Tuple.Create(status, body);
         }
 
         private string Authenticate(string header)

@@ -1,4 +1,8 @@
+using System.Linq;
 using System.Threading;
+using VstoJira.Api.Helpers.JiraModels;
+using VstoJira.Api.JiraRestServices.MethodParameterModels;
+using VstoJira.Api.Services;
 using log4net;
 using VstoJira.Api;
 using VstoJira.Api.Helpers;
@@ -19,6 +23,18 @@ namespace VstoJira.Tests
             TreeService = new LorrofenRequirementTreeService(Log, Configuration, Language, FieldDefinitions, ConfigurationHelper);
             ProjectService = new JiraRestProjectService(Log, Configuration, Language, ConfigurationHelper);
             IssueService = new JiraRestIssueService(Log, Configuration, Language, ConfigurationHelper, FieldDefinitions, TreeService, ProjectService);
+            FieldsHelper = new JiraIssueFieldsHelper(new MessageBoxHelper(), Language, Log, FieldDefinitions);
+            var definitions = new JiraRestProjectPosterServiceDefinitions(Language, FieldDefinitions, new JiraIssueFieldValidationService(), new JiraIssueFieldComparisonService(FieldDefinitions),
+                new LorrofenRequirementFolderService(Log, Configuration, Language, TreeService, ConfigurationHelper), TreeService);
+            Poster = new JiraRestProjectPosterService(Log, Configuration, IssueService, new JiraRestIssueTypeService(Log, Configuration, Language, ConfigurationHelper), definitions, ProjectService, ConfigurationHelper);
+        }
+
+        /// <summary>The rows of a sheet (first row the header) as the Excel reader turns them into issues.</summary>
+        public JiraExportConfiguration ReadSheet(object[,] cells)
+        {
+            var matrix = new Matrix2D<object>(cells);
+            var rows = FieldsHelper.ArrayToJiraIssues(matrix);
+            return new JiraExportConfiguration { Fields = FieldsHelper.GetFieldHeaders(matrix), Issues = rows.Success.Select(r => r.Data).ToList() };
         }
 
         public ILog Log { get; } = LogManager.GetLogger("tests");
@@ -29,6 +45,8 @@ namespace VstoJira.Tests
         public LorrofenRequirementTreeService TreeService { get; }
         public JiraRestProjectService ProjectService { get; }
         public JiraRestIssueService IssueService { get; }
+        public JiraIssueFieldsHelper FieldsHelper { get; }
+        public JiraRestProjectPosterService Poster { get; }
     }
 
     /// <summary>A progress updater that only counts and can be cancelled.</summary>

@@ -7,5 +7,7 @@ namespace VstoJira.Api
    public interface IJiraIssueFieldValidationService
    {
       ValidationResult ValidateFieldValue(JiraIssue issue, string fieldName, MetaField  metaField);
+
+      bool ListOfFieldsHasSplitRequirementPath(System.Collections.Generic.List<string> fields);
    }
 }

@@ -74,7 +74,7 @@ namespace VstoJira.Api.Helpers
             return true;
         }
 
-        public JiraIssue GetSingleJiraIssueByIssueKey(string projectKey, string IssueKey, IProgressUpdater updater, bool includeRequirementPath, bool includeAllIssues)
+        public JiraIssue GetSingleJiraIssueByIssueKey(string projectKey, string IssueKey, IProgressUpdater updater = null, bool includeRequirementPath = false, bool includeAllIssues = false)
         {
             return GetIssueListByProjectKey(projectKey, updater, includeRequirementPath, includeAllIssues)
                 .FirstOrDefault(i => string.Equals(i.GetKey(), IssueKey, StringComparison.OrdinalIgnoreCase));

@@ -18,7 +18,7 @@ namespace VstoJira.Api.JiraRestServices
 {
     /// <summary>
     /// Reads issues from Jira into <see cref="JiraIssue"/>s: values that field definitions address by a path
-    /// (such as "priority.name") stay objects, the other values become the text the sheet shows.
+    /// (such as "priority.name") stay the client's field values, the other values become the text the sheet shows.
     /// </summary>
     public class JiraRestIssueService : JiraRestBase, IJiraRestIssueService
     {
@@ -160,13 +160,16 @@ namespace VstoJira.Api.JiraRestServices
                     result[id] = IssueLinkDataFormatter.ConvertFieldValueToString(value);
                     continue;
                 }
-                var plain = Plain(value);
-                if (plain == null)
+                if (_fieldDefinitions.Any(d => d.FieldPath != null && d.FieldPath.StartsWith(id + ".")))
                 {
+                    result[id] = value;
                     continue;
                 }
-                bool addressedByPath = _fieldDefinitions.Any(d => d.FieldPath != null && d.FieldPath.StartsWith(id + "."));
-                result[id] = addressedByPath ? plain : Display(plain);
+                var plain = Plain(value);
+                if (plain != null)
+                {
+                    result[id] = Display(plain);
+                }
             }
             return result;
         }

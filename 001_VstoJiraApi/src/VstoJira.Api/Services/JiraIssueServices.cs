@@ -102,6 +102,22 @@ namespace VstoJira.Api.Services
         /// </summary>
         protected readonly JiraIssueFieldDefinitions FieldDefinitions = new JiraIssueFieldDefinitions();
 
+        /// <summary>
+        /// Whether the fields hold the level columns of a requirement path split up into levels.
+        /// </summary>
+        public bool ListOfFieldsHasSplitRequirementPath(List<string> fields)
+        {
+            return fields != null && fields.Any(CheckIfFieldIsPartOfSplitRequirementPath);
+        }
+
+        /// <summary>
+        /// Whether the field is a level column ("Level1", "Level2", ...) of a split requirement path.
+        /// </summary>
+        public static bool CheckIfFieldIsPartOfSplitRequirementPath(string fieldName)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(fieldName ?? string.Empty, @"^Level[0-9]+$");
+        }
+
          
         /// <summary>
         /// Validate issue that is about to be imported.

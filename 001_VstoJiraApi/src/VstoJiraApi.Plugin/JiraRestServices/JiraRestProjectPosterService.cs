@@ -32,6 +32,8 @@ namespace VstoJira.Api.JiraRestServices
     using VstoJira.Api.Extentions;
     using VstoJira.Models;
 
+    using Client = dotNETApiForJiraLib.Jira.Client;
+
     public class JiraRestProjectPosterService : 
                                                 JiraRestBase, 
                                                 IJiraRestProjectPosterService
@@ -59,7 +61,7 @@ namespace VstoJira.Api.JiraRestServices
 
         #region Constructors
 
-        private IssuesFromServerByProject _serverIssuesByProject;
+        private LocalIssueStorageService _serverIssuesByProject;
         public JiraRestProjectPosterService(
             ILog log,
             Configuration configuration,
@@ -264,6 +266,74 @@ namespace VstoJira.Api.JiraRestServices
         }
         #endregion
 
+        /// <summary>
+        ///     Saves the changes of the document to Jira (see <see cref="SaveToJiraAsync"/>)
+        /// </summary>
+        public Task<JiraIOResult<JiraProjectExportResult>> SaveChangesFromTheDocumentToJira(
+            JiraExportConfiguration toExportConfiguration,
+            CancellationToken cancelToken,
+            IProgressUpdater progressUpdater = null)
+        {
+            return SaveToJiraAsync(toExportConfiguration, cancelToken, progressUpdater);
+        }
+
+        /// <summary>
+        ///     Creates the issues of the document that have no key yet and writes their new keys into them.
+        ///     A sub-task whose parent is given by the row number of a new issue gets that issue's key.
+        /// </summary>
+        public Task<JiraIOResult<JiraProjectExportResult>> SaveNewIssuesToJiraAsync(
+            JiraExportConfiguration toExportConfiguration,
+            CancellationToken cancelToken,
+            IProgressUpdater progressUpdater = null)
+        {
+            return Task<JiraIOResult<JiraProjectExportResult>>.Factory.StartNew(() =>
+            {
+                var result = new JiraIOResult<JiraProjectExportResult>();
+                result.Data = new JiraProjectExportResult();
+                var newIssues = toExportConfiguration.Issues.Where(i => string.IsNullOrEmpty(i.GetKey()))
+                    .OrderBy(i => IsNumber(i.GetValue("parent.key"))).ToList();
+                if (newIssues.Count == 0)
+                {
+                    result.Status = JiraIOStatus.NoAction;
+                    result.Message = LanguageHelper.GetString("No_Issues_To_Upload");
+                    return result;
+                }
+
+                var fieldsGlobal = GetFieldsGlobal().Result;
+                var client = CreateLib4JClient();
+                var projectMetas = client.GetProjectsWithIssueTypesAsync().Result;
+                int current = 0;
+                var step = new StepIncrementFn(() => progressUpdater?.UpdateProgress(++current, newIssues.Count,
+                    string.Format(LanguageHelper.GetString("Saving_Issues_Formatted"), current, newIssues.Count), true, true));
+                foreach (var issue in newIssues)
+                {
+                    if (cancelToken.IsCancellationRequested)
+                    {
+                        break;
+                    }
+                    int parentRow;
+                    if (int.TryParse(Convert.ToString(issue.GetValue("parent.key")), out parentRow))
+                    {
+                        var parent = toExportConfiguration.Issues.FirstOrDefault(i => Convert.ToString(i.GetValue(JiraIssue.ExcelRowKey)) == (parentRow - 1).ToString());
+                        issue.SetValue("parent.key", parent?.GetKey());
+                    }
+                    var created = CreateIssueAsync(client, fieldsGlobal, projectMetas, issue, toExportConfiguration.Fields, step).Result;
+                    result.Data.CreatedIssues.Add(created);
+                    result.Data.IOResults.Add(created);
+                }
+
+                result.Status = JiraIOStatus.Completed;
+                result.Message = LanguageHelper.GetString("Export_Completed");
+                return result;
+            });
+        }
+
+        private static bool IsNumber(object value)
+        {
+            int number;
+            return int.TryParse(Convert.ToString(value), out number);
+        }
+
         #region -- ProcessIssue --
         private void ProcessIssue(
             RequirementPathToExportConfigurationDefinitions pathToExportConfiguration,
@@ -372,10 +442,10 @@ namespace VstoJira.Api.JiraRestServices
         private void StoreIssuesByProject(bool includeRequirementPath, List<string> uniqueProjects, List<JiraIssue> issuesFromServer)
         {
             _requirementTreeDictionary = new Dictionary<string, Tuple<Dictionary<string, RequirementPathIssueInfo>, List<RequirementFolder>>>();
-            _serverIssuesByProject = new IssuesFromServerByProject(_issueService);
+            _serverIssuesByProject = new LocalIssueStorageService(_issueService);
             foreach (var project in uniqueProjects)
             {
-                _serverIssuesByProject.AddIssuesByProjectKey(project, issuesFromServer.Where(x => x.GetKey().Contains(project)).ToList());
+                _serverIssuesByProject.AssignIssueListToProjectKey(project, issuesFromServer.Where(x => x.GetKey().Contains(project)).ToList());
             }
         }
 
@@ -1206,7 +1276,7 @@ namespace VstoJira.Api.JiraRestServices
             }
             if (containKey && (parentIssueProjectKey != currentNodeProjectKey))
             {
-                currentParentIssue = this._serverIssuesByProject.GetSingleJiraIssueByIssueKey(currentNodeParentIssueKeyFromData?.ToUpper().Trim(), nodeData["ProjectKey"], null, true, true);
+                currentParentIssue = this._serverIssuesByProject.GetSingleJiraIssueByIssueKey(nodeData["ProjectKey"], currentNodeParentIssueKeyFromData?.ToUpper().Trim(), null, true, true);
             }
             
             if (currentIssue != null)
@@ -1836,7 +1906,7 @@ namespace VstoJira.Api.JiraRestServices
                     ?.Name ?? "";
 
             Dictionary<string, RequirementPathIssueInfo> allIssueInRequirementPathFromData = null;
-            var projectKeyIssueList = _serverIssuesByProject.GetIssueListComplete();
+            var projectKeyIssueList = _serverIssuesByProject.GetListOfAllIssues();
             bool requirementPathEmpty = string.IsNullOrEmpty(Convert.ToString(issue["requirementPath"]));
 
             var matchedOtherProjectName = 
@@ -2513,7 +2583,7 @@ namespace VstoJira.Api.JiraRestServices
             object issueLinksObject;
             if (issue.TryGetValue("issuelinks", out issueLinksObject))
             {
-                issueLinksFromDataAsString = this.ConvertIssueLinkValuesToString(issueLinksObject);
+                issueLinksFromDataAsString = IssueLinkDataFormatter.ConvertIssueLinkValuesToString(issueLinksObject);
             }
             else
             {
@@ -2748,10 +2818,13 @@ namespace VstoJira.Api.JiraRestServices
                         var resultJira = new JiraIOResult<JiraIssue>();
                         resultJira.Data = issue;
                         resultJira.Status = JiraIOStatus.Completed;
+                        resultJira.IsIssueLinkResult = true;
                         try
                         {
                             stepFn.Invoke();
                             t.Wait();
+                            link.Comment = "Added";
+                            resultJira.IssueLinksInvertedRelation = new List<CreateIssueLink> { link };
                         }
                         catch (Exception e)
                         {

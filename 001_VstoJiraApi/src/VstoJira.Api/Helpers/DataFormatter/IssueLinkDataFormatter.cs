@@ -89,6 +89,14 @@ namespace VstoJira.Api.Helpers.DataFormatter
 
         }
 
+        /// <summary>
+        /// The links of a sheet row or of a server issue as text, one "relationship:key" a line.
+        /// </summary>
+        public static string ConvertIssueLinkValuesToString(object value)
+        {
+            return new IssueLinkDataFormatter().ConvertToString(value);
+        }
+
         public enum WithLinkId { Yes, No }
 
         public static string ConvertFieldValueToString(FieldValue fieldValue, WithLinkId id = WithLinkId.No)

@@ -321,6 +321,30 @@ namespace VstoJira.Api.Helpers.JiraModels
             return result;
         }
 
+        /// <summary>
+        /// Makes the level columns of a split requirement path ("Level1", "Level2", ...) known as fields.
+        /// </summary>
+        public void UpdateSplitReqPathHeaders(List<string> headers)
+        {
+            foreach (var header in headers.Where(h => h.StartsWith("Level") && _fieldDefinitions.All(o => o.FieldName != h)))
+            {
+                _fieldDefinitions.Add(new JiraIssueFieldDefinition
+                {
+                    FieldType = FieldType.RequirementPath,
+                    IncludeInRequest = false,
+                    FieldName = header,
+                    FieldPath = header,
+                    DataFormatter = new StringDataFormatter()
+                });
+            }
+        }
+
+        /// <summary>The field path of the field with this name, or null.</summary>
+        public string GetFieldKey(string fieldName)
+        {
+            return _fieldDefinitions.FirstOrDefault(o => o.FieldName == fieldName)?.FieldPath;
+        }
+
         private bool RowIsEmpty(Matrix2D<object> rawData, int row)
         {
             bool result = true;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace dotNETApiForJiraLib.Jira.Data
 {
@@ -22,6 +23,12 @@ namespace dotNETApiForJiraLib.Jira.Data
         internal void Add(FieldValue value)
         {
             _values.Add(value);
+        }
+
+        /// <summary>The main text of an object, or the texts of the items one a line.</summary>
+        public override string ToString()
+        {
+            return Value?.ToString() ?? string.Join("\n", _values.Select(v => v.Value?.ToString()));
         }
     }
 }

@@ -15,6 +15,12 @@ namespace VstoJira.Api.JiraModels
         public TimeSpan Duration { get; set; }
         public T Data { get; set; }
 
+        /// <summary>The result is of adding or removing an issue link.</summary>
+        public bool IsIssueLinkResult { get; set; }
+
+        /// <summary>The links added, to be shown on the rows of their other issues too.</summary>
+        public List<dotNETApiForJiraLib.Jira.CreateData.CreateIssueLink> IssueLinksInvertedRelation { get; set; }
+
         public JiraIOResult() : base()
         {
             Status = JiraIOStatus.Unknown;

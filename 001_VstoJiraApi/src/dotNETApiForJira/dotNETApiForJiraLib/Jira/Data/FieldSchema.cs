@@ -21,7 +21,7 @@ namespace dotNETApiForJiraLib.Jira.Data
         /// Indica la parte de la url del "custom field" de Jira en Json para identificar un campo de XML.
         /// </summary>
         [Key]
-        public string Custom { get; internal set; }
+        public string Custom { get; internal set; } = string.Empty;
         /// <summary>
         /// Modo de selección del esquema.
         /// </summary>
