@@ -56,7 +56,7 @@ namespace VstoJira.Tests
         public bool IsCancelled { get; set; }
         public void CloseUpdater() { }
         public void ShowUpdater() { }
-        public void UpdateProgress(int current, int max, string msg, bool customMsg = false, bool delay = true) { }
+        public void UpdateProgress(int current, int max, string msg, bool customMsg = false, bool delay = true, bool allowCancel = true) { }
         public void UpdateProgressTask(int max, string msg, bool customMsg = false, bool delay = true) { }
         public void ShowDefaultCursor() { }
         public CancellationToken CreateNewCancelToken() => CancellationToken.None;

@@ -41,9 +41,11 @@ namespace VstoJira.Tests.Core
                 var fields = new JiraRestFieldsService(LogManager.GetLogger("test"), configuration, new LanguageHelper(), configurationHelper);
                 var definitions = new CustomFieldHelper(fields, configurationHelper).GetCustomFieldsAsync().Result;
 
-                Assert.Equal(new[] { "Severity", "Platforms", "Story Points", "Target Date", "Tags", "Reviewer", "Region" }, definitions.Select(d => d.FieldName));
-                Assert.All(definitions, d => Assert.Equal(FieldType.CustomField, d.FieldType));
-                var byName = definitions.ToDictionary(d => d.FieldName);
+                var custom = definitions.Where(d => d.IsCustom).ToList();
+                Assert.Equal(new[] { "Severity", "Platforms", "Story Points", "Target Date", "Tags", "Reviewer", "Region" }, custom.Select(d => d.FieldName));
+                Assert.All(custom, d => Assert.Equal(FieldType.CustomField, d.FieldType));
+                Assert.Contains(definitions, d => d.FieldName == "Summary" && !d.IsCustom);
+                var byName = custom.ToDictionary(d => d.FieldName);
                 Assert.Equal("customfield_10100", byName["Severity"].FieldPath);
                 Assert.IsType<CustomFieldSingleChoiceDataFormatter>(byName["Severity"].DataFormatter);
                 Assert.IsType<ListDataFormatter>(byName["Platforms"].DataFormatter);

@@ -5,7 +5,10 @@ using VstoJira.Api.JiraModels;
 
 namespace VstoJira.Api.Helpers
 {
-    /// <summary>The server's custom fields as field definitions, each with the formatter its kind of value needs.</summary>
+    /// <summary>
+    /// The field definitions for the connection: the standard ones and the server's custom fields,
+    /// each custom field with the formatter its kind of value needs.
+    /// </summary>
     public class CustomFieldHelper : ICustomFieldHelper
     {
         private readonly IJiraRestFieldsService _fieldsService;
@@ -23,8 +26,7 @@ namespace VstoJira.Api.Helpers
             {
                 var hidden = new JiraIssueHiddenFields();
                 var readOnly = new JiraIssueReadOnlyCustomFields();
-                var definitions = new JiraIssueFieldDefinitions();
-                definitions.Clear();
+                var definitions = new JiraIssueFieldDefinitions(_configurationHelper.GetIsCloudConnection());
                 foreach (var field in t.Result)
                 {
                     if (!field.custom || hidden.Contains(field.schema.custom))
@@ -37,6 +39,7 @@ namespace VstoJira.Api.Helpers
                         FieldPath = field.id,
                         IncludeInRequest = true,
                         FieldType = readOnly.Contains(field.schema.custom) ? FieldType.ReadOnly : FieldType.CustomField,
+                        IsCustom = true,
                         DataFormatter = GetFormatter(field.schema)
                     });
                 }

@@ -12,7 +12,7 @@ namespace VstoJira.Api.Interface
 
         void ShowUpdater();
 
-        void UpdateProgress(int current, int max, string msg, bool customMsg = false, bool delay = true);
+        void UpdateProgress(int current, int max, string msg, bool customMsg = false, bool delay = true, bool allowCancel = true);
 
         void UpdateProgressTask(int max, string msg, bool customMsg = false, bool delay = true);
 

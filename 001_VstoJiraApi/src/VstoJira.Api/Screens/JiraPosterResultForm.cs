@@ -50,7 +50,7 @@ namespace VstoJira.Api.Screens
 
         void PopulateListBox(PostSummary summary)
         {
-            rtbMessage.Text = summary.Message;
+            rtbMessage.Text = _issueLinkWarning ? summary.Message + "\n" + IssueLinkWarning : summary.Message;
             lstResults.Items.Clear();
             Status.Width += ExportResult.Status.ToString().Length * 2 - 5;
             foreach (var item in summary.Items)
@@ -106,6 +106,22 @@ namespace VstoJira.Api.Screens
         {
             return cbxUpdateExcelData.Checked;
         }
+
+        /// <summary>The results cannot be written back to the sheet: the "update data" box is cleared and locked.</summary>
+        public void DisableUpdate()
+        {
+            cbxUpdateExcelData.Checked = false;
+            cbxUpdateExcelData.Enabled = false;
+        }
+
+        /// <summary>Tells that issue links changed, so that the rows of the linked issues change as well.</summary>
+        public void ShowIssueLinkWarning()
+        {
+            _issueLinkWarning = true;
+        }
+
+        private bool _issueLinkWarning;
+        private const string IssueLinkWarning = "Issue links were added or removed: the rows of the linked issues show the change as well.";
 
         protected override void OnShown(EventArgs e)
         {

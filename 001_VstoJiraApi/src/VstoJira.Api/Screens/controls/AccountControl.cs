@@ -31,6 +31,7 @@ namespace VstoJira.Api.Screens.controls
             if (VstoJiraApiIoC.Container != null)
             {
                 _languageHelper = VstoJiraApiIoC.Container.GetInstance<ILanguageHelper>();
+                jiraServerFieldControl1.VersionService = VstoJiraApiIoC.Container.GetInstance<IJiraServerVersionService>();
             }
         }
 
@@ -42,7 +43,24 @@ namespace VstoJira.Api.Screens.controls
         private void AccountControl_Load(object sender, EventArgs e)
         {
             TranslateControls();
+            if (!string.IsNullOrWhiteSpace(txtServer.Text))
+            {
+                jiraServerFieldControl1.CheckDeploymentType();
+            }
         }
+
+        /// <summary>The server address field.</summary>
+        public TextBox txtServer => jiraServerFieldControl1.txtServer;
+
+        /// <summary>The user field of the credentials shown (Server or Cloud).</summary>
+        public TextBox txtUsername => _isCloud ? jiraCloudCredentials1.txtUsername : jiraServerCredentials1.txtUsername;
+
+        /// <summary>The password (Server) or API token (Cloud) field of the credentials shown.</summary>
+        public TextBox txtPassword => _isCloud ? jiraCloudCredentials1.txtPassword : jiraServerCredentials1.txtPassword;
+
+        public CheckBox chkSavePassword => _isCloud ? jiraCloudCredentials1.chkSavePassword : jiraServerCredentials1.chkSavePassword;
+
+        private bool _isCloud;
 
         public void TranslateControls()
         {
@@ -95,11 +113,16 @@ namespace VstoJira.Api.Screens.controls
         {
             if (JiraServerDeploymentTypeHelper.IsJiraCloud(e))
             {
+                jiraCloudCredentials1.txtUsername.Text = jiraServerCredentials1.txtUsername.Text;
+                jiraCloudCredentials1.txtUsername.ReadOnly = jiraServerCredentials1.txtUsername.ReadOnly;
+                jiraCloudCredentials1.chkSavePassword.Checked = jiraServerCredentials1.chkSavePassword.Checked;
+                _isCloud = true;
                 jiraServerCredentials1.lblApiKey.Text = _jiraApiKeyString;
                 ShowCloudAuthFields();
             }
             else
             {
+                _isCloud = false;
                 jiraServerCredentials1.lblApiKey.Text = _jiraAccessTokenString;
                 ShowServerAuthFields();
             }

@@ -135,7 +135,7 @@ namespace VstoJira.Plugin.Excel.Forms
 
         #endregion
 
-        private Api.Screens.controls.AccountControl accountControl;
+        private VstoJira.Api.Screens.controls.AccountControl accountControl;
         private System.Windows.Forms.Panel pnlHeader;
         private System.Windows.Forms.PictureBox pbxHeader;
         private System.Windows.Forms.Label lblSettingSubHeader;
