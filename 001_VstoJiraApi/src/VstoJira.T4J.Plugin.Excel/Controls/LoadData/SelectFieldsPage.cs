@@ -927,7 +927,7 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
             // 
             // btnMoveFieldDown
             // 
-            this.btnMoveFieldDown.BackgroundImage = VstoJira.Api.Properties.Resources.Arrow_Down_48;
+            this.btnMoveFieldDown.BackgroundImage = VstoJira.Api.Properties.Resources.icon_arrow_down_b_48;
             this.btnMoveFieldDown.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
             this.btnMoveFieldDown.Dock = System.Windows.Forms.DockStyle.Top;
             this.btnMoveFieldDown.Location = new System.Drawing.Point(398, 35);
@@ -940,7 +940,7 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
             // 
             // btnMoveFieldUp
             // 
-            this.btnMoveFieldUp.BackgroundImage = VstoJira.Api.Properties.Resources.Arrow_Up_48;
+            this.btnMoveFieldUp.BackgroundImage = VstoJira.Api.Properties.Resources.icon_arrow_up_b_48;
             this.btnMoveFieldUp.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
             this.btnMoveFieldUp.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.btnMoveFieldUp.Location = new System.Drawing.Point(398, 15);
@@ -953,7 +953,7 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
             // 
             // btnRemoveFields
             // 
-            this.btnRemoveFields.BackgroundImage = VstoJira.Api.Properties.Resources.Arrow_Left_48;
+            this.btnRemoveFields.BackgroundImage = VstoJira.Api.Properties.Resources.icon_arrow_left_b_48;
             this.btnRemoveFields.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
             this.btnRemoveFields.Dock = System.Windows.Forms.DockStyle.Top;
             this.btnRemoveFields.Location = new System.Drawing.Point(190, 35);
@@ -966,7 +966,7 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
             // 
             // btnAddFields
             // 
-            this.btnAddFields.BackgroundImage = Resources.Arrow_Right_48;
+            this.btnAddFields.BackgroundImage = Resources.icon_arrow_right_b_48;
             this.btnAddFields.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
             this.btnAddFields.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.btnAddFields.Location = new System.Drawing.Point(190, 15);
