@@ -408,7 +408,7 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
                         WizardPageManagerForm.btnFinishFalse();
                     }
                     
-                    _IsValidJql = true;
+                    _IsValidJql = false;
                     var MessageBuilder = new System.Text.StringBuilder();
                     MessageBuilder.AppendLine("JQL validation failed:\n");
 
