@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using Excel = Microsoft.Office.Interop.Excel;
 using VstoJira.Api;
 using VstoJira.Api.Extentions;
 using VstoJira.Api.Helpers;
@@ -22,6 +21,8 @@ using VstoJira.Api.JiraModels;
 
 namespace Vsto.Jira.Plugin.Excel.Backend
 {
+    using Excel = Microsoft.Office.Interop.Excel;
+
     internal class JiraToExcelWriter
     {
         #region field data
@@ -642,7 +643,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
         {
             try
             {
-                return Marshal.GetActiveObject("Excel.Application");
+                return _worksheet.Application;
             }
             catch
             {

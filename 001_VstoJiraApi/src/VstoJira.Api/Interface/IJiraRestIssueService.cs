@@ -19,5 +19,11 @@ namespace VstoJira.Api.Interface
         Task<List<JiraIssue>> GetIssuesByIssueKeyListAsync(List<string> issueKeys, IProgressUpdater updater, bool includeRequirementPath = false);
 
         Task<IEnumerable<MetaField>> GetEditIssueMeta(string issueKey);
+
+        Task<IEnumerable<Project>> GetCreateIssueProjectMeta(List<string> projectKeys);
+
+        bool CheckIfJiraIsPost8dot4Version(out dotNETApiForJiraLib.Jira.Client client);
+
+        Task<List<IssueTypeField>> GetIssueTypeFieldsMeta(string projectId, string issueTypeId);
     }
 }

@@ -23,6 +23,12 @@ namespace VstoJira.Api.JiraModels
         RequirementPath,
 
         [Description("Test Step")]
-        TestStepField
+        TestStepField,
+
+        [Description("String")]
+        String,
+
+        [Description("List")]
+        List
     }
 }

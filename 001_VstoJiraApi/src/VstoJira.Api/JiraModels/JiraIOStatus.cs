@@ -6,6 +6,8 @@ namespace VstoJira.Api.JiraModels
         Error,
         Completed,
         Incomplete,
-        NoAction
+        NoAction,
+        Warning,
+        Cancelled
     }
 }

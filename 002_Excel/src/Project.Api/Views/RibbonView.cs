@@ -3,7 +3,6 @@ using dotNETApiForJiraLib.Jira.CreateData;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Tools.Ribbon;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Newtonsoft.Json;
 using StructureMap;
 using System;
@@ -14,16 +13,9 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using VstoJira.Api.ApiRequest;
-using VstoJira.Api.ApiRequestXls;
 using VstoJira.Api.Helpers;
 using VstoJira.Api.Helpers.DataFormatter;
-using VstoJira.Api.Helpers.Log;
-using VstoJira.Api.Helpers.Xls;
-using VstoJira.Api.HostControls;
-using VstoJira.Api.JiraApiCalls;
 using VstoJira.Api.JiraModels;
-using VstoJira.Api.Scripting;
 using VstoJira.Api.Screens;
 using VstoJira.Plugin.Excel;
 using Excel = Microsoft.Office.Interop.Excel;
@@ -85,7 +77,7 @@ namespace VstoJira.Api.Views
                     try
                     {
                         var isseMask = taskSaveToJira.Result.Data.IOResults.First(m => m.Data[VstoConstants.key] == createdIssue.Data[VstoConstants.key]);
-                        if (isseMask.Status != JiraIOStatus.PartialSuccessMessage && isseMask.Status != JiraIOStatus.Error)
+                        if (isseMask.Status != JiraIOStatus.Incomplete && isseMask.Status != JiraIOStatus.Error)
                         {
                             taskSaveToJira.Result.Data.IOResults.Remove(isseMask);
                         }
@@ -188,7 +180,7 @@ namespace VstoJira.Api.Views
         {
             foreach (var ioresult in iOResults)
             {
-                if (ioresult.Status == JiraIOStatus.Success && ioresult.IssueLinksInvertedRelation != null)
+                if (ioresult.Status == JiraIOStatus.Completed && ioresult.IssueLinksInvertedRelation != null)
                 {
                     foreach (var issuelink in ioresult.IssueLinksInvertedRelation)
                     {

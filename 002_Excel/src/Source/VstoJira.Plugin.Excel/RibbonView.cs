@@ -5,12 +5,9 @@ using System.Windows.Forms;
 using Microsoft.Office.Tools.Ribbon;
 using log4net;
 using Microsoft.Office.Interop.Excel;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
 
 using StructureMap;
 
-using VstoJira.Api.Configuration;
-using VstoJira.Api.Extensions;
 using VstoJira.Api.Helpers;
 using VstoJira.Api.Views;
 using VstoJira.Plugin.Excel.Forms;
@@ -21,7 +18,6 @@ using Office = Microsoft.Office.Core;
 using VstoJira.Api.Services;
 
 
-using Fields = VstoJira.Api.Helpers.Fields;
 using Panel = System.Windows.Forms.Panel;
 using Newtonsoft.Json;
 

@@ -197,9 +197,9 @@ namespace Vsto.Jira.Plugin.Excel.Backend
         private bool IsConfigSet(VstoJira.Plugin.Models.LoadDataConfiguration config)
         {
             if (config.IncludedFields == null ||
-                (config.ConfigurationType == VstoJira.Plugin.Models.LoadDataConfigurationType.ByProject && string.IsNullOrEmpty(config.ProjectJql)) ||
-                (config.ConfigurationType == VstoJira.Plugin.Models.LoadDataConfigurationType.ByFilter && string.IsNullOrEmpty(config.FilterJql)) ||
-                (config.ConfigurationType == VstoJira.Plugin.Models.LoadDataConfigurationType.BySearch && string.IsNullOrEmpty(config.SearchJql) ))
+                (config.ConfigurationType == VstoJira.Plugin.Models.LoadDataConfigurationType.Project && string.IsNullOrEmpty(config.ProjectJql)) ||
+                (config.ConfigurationType == VstoJira.Plugin.Models.LoadDataConfigurationType.Filter && string.IsNullOrEmpty(config.FilterJql)) ||
+                (config.ConfigurationType == VstoJira.Plugin.Models.LoadDataConfigurationType.Jql && string.IsNullOrEmpty(config.SearchJql) ))
             {
                 return false;
             }

@@ -22,6 +22,7 @@ using LogLevel = VstoJira.Api.Helpers.LogLevel;
 namespace Vsto.Jira.Plugin.Excel.Backend
 {
     using Excel = Microsoft.Office.Interop.Excel;
+    using Comment = Microsoft.Office.Interop.Excel.Comment;
 
     public class ExcelChangedHighlighter : ExcelToJiraObjectWriter
     {
@@ -67,7 +68,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             JiraConnection jiraConnection = new JiraConnection();
             var result = new JiraIOResult<JiraExportConfiguration>();
             result.Data = new JiraExportConfiguration();
-            result.Status = JiraIOStatus.Success;
+            result.Status = JiraIOStatus.Completed;
             worksheet.Application.ScreenUpdating = false;
             try
             {
@@ -123,7 +124,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             var cancelToken = updater.CreateNewCancelToken();
             if (result.Status != JiraIOStatus.Error)
             {
-                result.Status = JiraIOStatus.Warnings;
+                result.Status = JiraIOStatus.Warning;
             }
 
             IEnumerable<JiraIssueFieldDifferenceExcelItem> diffs = selectedIssues == null 
@@ -718,7 +719,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             {
                 if (differencesWithKeyDefinitions.WorksheetIssue.IsDifferent(diffWorksheetIssue, differencesWithKeyDefinitions.ListFieldDefinitions))
                 {
-                    IEnumerable<JiraIssueFieldDifferenceItem> differenceWorksheetIssue = differencesWithKeyDefinitions.WorksheetIssue.GetDifferences(diffWorksheetIssue, differencesWithKeyDefinitions.ListFieldDefinitions, true);
+                    IEnumerable<JiraIssueFieldDifferenceItem> differenceWorksheetIssue = differencesWithKeyDefinitions.WorksheetIssue.GetDifferences(diffWorksheetIssue, differencesWithKeyDefinitions.ListFieldDefinitions);
                     // fetch only differences for selected diff fields
                     for (int i = 0; i < differencesWithKeyDefinitions.Fields.Count; i++)
                     {

@@ -1,4 +1,3 @@
-using Vsto.Jira.Plugin.Excel.Manager;
 using System;
 using VstoJira.Api.Helpers;
 using VstoJira.Api.Helpers.JiraModels;
@@ -6,7 +5,6 @@ using VstoJira.Api.Helpers.Validators;
 using VstoJira.Api.Interface;
 using VstoJira.Api.IoC;
 using VstoJira.Api.JiraModels;
-using VstoJira.Api.Plugin;
 using VstoJira.Api.Screens;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,8 +27,8 @@ namespace Vsto.Jira.Plugin.Excel.Backend {
         public static bool ValidateRequiredCheckHeader(List<string> fields, JiraIOResult<JiraExportConfiguration> result) {
             var validationResult = _issueFieldValidationService.ValidateCheck(fields);
 
-            if (validationResult.Status == VstoJira.Api.Helpers.Validators.Validationstatus.Failed) {
-                result.Status = JiraIOStatus.Failed;
+            if (validationResult.Status == VstoJira.Api.Helpers.Validators.Validationstatus.Error) {
+                result.Status = JiraIOStatus.Error;
                 result.Message = string.Join("\n", validationResult.Messages);
                 return false;
             }
@@ -40,8 +38,8 @@ namespace Vsto.Jira.Plugin.Excel.Backend {
         public static bool ValidateRequiredExportHeader(List<string> fields, JiraIOResult<JiraExportConfiguration> result) {
             var validationResult = _issueFieldValidationService.ValidateExport(fields);
 
-            if (validationResult.Status == VstoJira.Api.Helpers.Validators.Validationstatus.Failed) {
-                result.Status = JiraIOStatus.Failed;
+            if (validationResult.Status == VstoJira.Api.Helpers.Validators.Validationstatus.Error) {
+                result.Status = JiraIOStatus.Error;
                 result.Message = string.Join("\n", validationResult.Messages);
                 return false;
             }
@@ -51,8 +49,8 @@ namespace Vsto.Jira.Plugin.Excel.Backend {
         public static bool ValidateHeader(Matrix2D<object> arrayValues, JiraIOResult<JiraExportConfiguration> result) {
             var validationResult = VstoJiraApiIoC.Container.GetInstance<JiraIssueFieldsHelper>().ValidateHeader(arrayValues);
             switch (validationResult.Status) {
-                case VstoJira.Api.Helpers.Validators.Validationstatus.Failed:
-                    result.Status = JiraIOStatus.Failed;
+                case VstoJira.Api.Helpers.Validators.Validationstatus.Error:
+                    result.Status = JiraIOStatus.Error;
                     result.Message = string.Join("\n", validationResult.Messages);
                     return false;
                 case VstoJira.Api.Helpers.Validators.Validationstatus.Warning:
@@ -73,7 +71,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend {
                         IOResults = issueResult.Failed.Select(c => new JiraIOResult<JiraIssue> {
                             Message = c.Message,
                             Data = new JiraIssue { { "key", c.Data.GetValue("key") } },
-                            Status = JiraIOStatus.Failed
+                            Status = JiraIOStatus.Error
                         }).ToList()
                     }
                 };
@@ -92,7 +90,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend {
 
         public static void ValidateArrayValues(JiraIOResult<JiraExportConfiguration> result, Matrix2D<object> arrayValues) {
             if (arrayValues.Matrix == null) {
-                result.Status = JiraIOStatus.Failed;
+                result.Status = JiraIOStatus.Error;
                 result.Message = _languageHelper.GetString("NoDataFound");
                 throw new ArgumentNullException(result.Message);
             }

@@ -12,7 +12,7 @@ using VstoJira.Api.IoC;
 using VstoJira.Api.JiraModels;
 using VstoJira.Api.Screens;
 using VstoJira.Plugin.Excel.Forms;
-using VstoJira.Plugin.Excel.Globals;
+using static VstoJira.Plugin.Excel.Globals;
 using VstoJira.Plugin.Excel.Properties;
 using log4net;
 using System.Threading.Tasks;
@@ -117,7 +117,7 @@ namespace VstoJira.Api.Views
 
 		public delegate void OnRefresh();
 
-		public delegate void OnPopulateOfficeDocument(List<JiraIssue> issues);
+		public delegate void OnPopulateOfficeDocument();
 
 		public delegate void OnCheckOfficeDocument();
 		public event OnExportWordDocumentToJira ExportOfficeDocumentToJira;
@@ -266,6 +266,14 @@ namespace VstoJira.Api.Views
 			System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 		}
 
+		private void _btnSettings_Click(object sender, RibbonControlEventArgs e)
+		{
+			_btnSettings.Click -= _btnSettings_Click;
+			LogUserInteraction("Settings button click");
+			_settings.ShowDialog(_windowHelper.Window);
+			_btnSettings.Click += _btnSettings_Click;
+		}
+
 		private void _btnAbout_Click(object sender, RibbonControlEventArgs e)
 		{
 			_btnAbout.Click -= _btnAbout_Click;
@@ -367,7 +375,7 @@ namespace VstoJira.Api.Views
 						case JiraIOStatus.Incomplete:
 							HandleIncomplete(result, jiraIoResults, updater, cancelToken);
 							break;
-						case JiraIOStatus.Successful:
+						case JiraIOStatus.Completed:
 							LoggingHelper.ExecuteAction(
 								() => HandleUploadDataComplete(result, jiraIoResults, updater, cancelToken),
 								"Handle upload data complete");

@@ -120,7 +120,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                         var arrayToIssueResult = GetIssues(new Matrix2D<object>(_arrayValues));
                         if (result.Status != JiraIOStatus.Cancelled)
                         {
-                            result.Status = JiraIOStatus.Success;
+                            result.Status = JiraIOStatus.Completed;
                         }
                         result.Data.Issues = arrayToIssueResult.Success.Select(o => o.Data).ToList();
                         LogService.Info($"{result.Data.Issues.Count} issues read from Excel");

@@ -6,5 +6,6 @@ namespace VstoJira.Api.Interface
         public static readonly object FormatDateTime = new object();
         public static readonly object FormatDecimal = new object();
         public static readonly object FormatNumber = new object();
+        public static readonly object FormatGeneral = new object();
     }
 }

@@ -14,19 +14,12 @@ using VstoJira.Api.IoC;
 using VstoJira.Api.JiraModels;
 using VstoJira.Api.Screens;
 using System.Threading.Tasks;
+using Version = System.Version;
 
 namespace VstoJira.Api.Views
 {
-    public class RibbonView
+    public partial class RibbonView
     {
-        private const string KeyForExcelRow = "__xls__row__";
-        private readonly ILanguageHelper _languageHelper;
-        private readonly ILog _log;
-        private readonly IMessageBoxHelper _msgHelper;
-        private readonly IJiraRestProjectPosterService _posterService;
-        private readonly JiraIssueFieldsHelper _jiraIssueFieldsHelper;
-        private readonly IT4JExportService _t4JExport;
-        private readonly IConfigurationHelper _configHelper;
         private static string subtaskParentKeyFieldName;
 
         private static List<JiraIOResult<JiraIssue>> UnifyResults(List<JiraIOResult<JiraIssue>> result)
@@ -35,7 +28,7 @@ namespace VstoJira.Api.Views
             foreach(var resultItem in result)
             {
                 var jioRes = resultT4J.FirstOrDefault(item => item.Data.GetKey() == resultItem.Data.GetKey());
-                if (resultItem.Status == JiraIOStatus.ERROR && jioRes != null)
+                if (resultItem.Status == JiraIOStatus.Error && jioRes != null)
                 {
                     jioRes.Message = string.IsNullOrEmpty(jioRes.Message) ? resultItem.Message : $"{resultItem.Message} | {jioRes.Message}";
                 }

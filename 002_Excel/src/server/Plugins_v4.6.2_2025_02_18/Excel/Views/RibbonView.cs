@@ -109,6 +109,23 @@ namespace VstoJira.Api.Views
             this._btnLoadData.Click += this._btnLoadData_Click;
         }
 
+        private const string nameMetadataSheet = "Jira_Metadata";
+
+        /// <summary>Checks the connection's fields before anything is sent; tells the user what is missing.</summary>
+        private bool PrevalidateFields(VstoJira.Api.Configuration configuration, bool showMessage)
+        {
+            string missing = string.IsNullOrWhiteSpace(configuration.JiraServer) ? "JIRA_Server_Field_Is_Empty"
+                : !VstoJiraApiIoC.Container.GetInstance<INetworkConnectivityHelper>().StringIsValidUrl(configuration.JiraServer) ? "Please_Verify_The_Provided_JIRA_Server"
+                : string.IsNullOrWhiteSpace(configuration.User) ? "Username_Field_Is_empty"
+                : string.IsNullOrEmpty(configuration.Password) && string.IsNullOrEmpty(configuration.APIKey) ? "Password_Field_Is_Empty"
+                : null;
+            if (missing != null && showMessage)
+            {
+                _msgHelper.Show(_languageHelper.GetString(missing), _languageHelper.GetString("InvalidConfiguration"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+            return missing == null;
+        }
+
         private void LoadDataToWorkSheet()
         {
             if (!OfficeExcelService.IsOfficeDocumentEmpty())
@@ -141,7 +158,7 @@ namespace VstoJira.Api.Views
                     this._btnRefresh.Enabled = true;
                     this._btnCheck.Enabled = true;
 
-                    this._log.Error($"{nameof(this._btnProjects_Click)} failed", exception);
+                    this._log.Error($"{nameof(this.StartLoadWizzard)} failed", exception);
                     _msgHelper.Show(exception.Message, _languageHelper.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
