@@ -150,7 +150,7 @@ namespace JiraServer
                     Query = HttpUtility.ParseQueryString(query < 0 ? "" : target.Substring(query + 1))
                 };
                 req.User = Authenticate(authorization);
-                if (req.User == null)
+                if (req.User == null && req.Path != "rest/api/2/serverInfo") // Jira answers serverInfo without a login
                 {
                     status = 401;
                 }

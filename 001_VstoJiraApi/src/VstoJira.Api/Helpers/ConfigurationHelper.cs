@@ -25,6 +25,7 @@ namespace VstoJira.Api.Helpers
             _serializer = serializer;
             _appDataProvider = appDataProvider;
             _crypto = crypto;
+            LoadConfig(); // the session starts with the connection used last
         }
 
         public Configuration GetCurrentlySelectedConfigurationFromSession()

@@ -101,7 +101,7 @@ namespace VstoJira.Api.JiraRestServices
 
             //2. valid license?
             if (!results.Any(p => p.ValidLicense)) {
-                DisplayErrorMessage(_languageHelper.GetString("LicenseError"), _languageHelper.GetString("License_Not_Found"));
+                DisplayErrorMessage(_languageHelper.GetString("LicenseError"), string.Format(_languageHelper.GetString("License_Not_Found"), string.Join(", ", results.Select(p => p.Name))));
                 _logger.Error("No Valid License found!");
                 return false;
             }
