@@ -178,7 +178,25 @@ namespace Microsoft.Office.Interop.Excel
         public string name { get => Name; set => Name = value; }
         public int Index => Workbook.Sheets.IndexOf(this);
         public int index => Index;
-        public XlSheetVisibility Visible { get; set; } = XlSheetVisibility.xlSheetVisible;
+        private XlSheetVisibility _visible = XlSheetVisibility.xlSheetVisible;
+
+        /// <summary>Hiding the active sheet activates the next visible sheet (to the right, else to the left), as Excel does.</summary>
+        public XlSheetVisibility Visible
+        {
+            get => _visible;
+            set
+            {
+                _visible = value;
+                if (value != XlSheetVisibility.xlSheetVisible && Workbook.ActiveSheet == this)
+                {
+                    var sheets = Workbook.Sheets.Cast<Worksheet>().ToList();
+                    int at = sheets.IndexOf(this);
+                    var next = sheets.Skip(at + 1).Concat(sheets.Take(at).Reverse()).FirstOrDefault(w => w.Visible == XlSheetVisibility.xlSheetVisible);
+                    if (next != null) Workbook.ActiveSheet = next;
+                }
+            }
+        }
+
         public bool AutoFilterMode { get; set; }
         public RangeIndexer Range { get; private set; }
         public Hyperlinks Hyperlinks { get; private set; }

@@ -88,7 +88,7 @@ namespace JiraServer
                 TcpClient connection;
                 try { connection = _listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Serve(connection));
+                new Thread(() => Serve(connection)) { IsBackground = true }.Start(); // not the pool: the add-in blocks pool threads while it waits
             }
         }
 

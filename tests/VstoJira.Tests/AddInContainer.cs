@@ -5,6 +5,9 @@ using VstoJira.Api;
 using VstoJira.Api.IoC;
 using Xunit;
 
+// The add-in's container is static and the code reaches it from everywhere (logging, sorting): no test runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace VstoJira.Tests
 {
     /// <summary>

@@ -61,7 +61,10 @@ namespace VstoJira.Tests
         public void Dispose()
         {
             _stop = true;
-            _thread.Join();
+            while (!_thread.Join(20))
+            {
+                Application.DoEvents(); // the watcher may wait in Invoke for this thread
+            }
         }
     }
 }

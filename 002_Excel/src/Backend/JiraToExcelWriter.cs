@@ -463,7 +463,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
 
         private void SplitUpReqPath(List<string> includedFields, List<JiraIssue> issues)
         {
-            if (!(includedFields.Contains("Requirement Path (split-up)") || includedFields.Contains("(not selectable req path)")))
+            if (!(includedFields.Contains("Requirement Path(split - up)") || includedFields.Contains("(not selectable req path)")))
             { //if not selected, this is not relevant.
                 return;
             }
@@ -565,7 +565,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             if (!includedFields.Contains("(not selectable req path)"))
             {
                 //if we are not in manual mode, the fields are sent from the client without this entry. therefore, we need to store it for later.
-                reqPathIndex = includedFields.IndexOf("Requirement Path (split-up)");
+                reqPathIndex = includedFields.IndexOf("Requirement Path(split - up)");
                 includedFields.RemoveAt(reqPathIndex);
                 includedFields.Insert(reqPathIndex, "(not selectable req path)");
             }
@@ -597,7 +597,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
         }
         private void WriteBody(List<JiraIssue> issues, List<string> includedFields, IProgressUpdater updater)
         {
-            var data = _fieldsHelper.GetFieldsValues(includedFields, issues, PulseMessagePump, true);
+            var data = _fieldsHelper.GetFieldsValues(includedFields.Where(f => f != "(not selectable req path)").ToList(), issues, PulseMessagePump, true); // a pseudo-field, not an Excel column
             var application = (Excel.Application)ExcelActiveObject();
             _totalRows = data.GetLength(0);
             _totalColumns = data.GetLength(1);

@@ -12,9 +12,9 @@ namespace VstoJira.Tests.AddIn
     public class AddInTests
     {
         /// <summary>Starts the add-in in the Excel stand-in as Excel does; returns its ribbon buttons by name.</summary>
-        internal static RibbonButton[] StartAddIn(Excel.Application excel, JiraStandInFixture jira)
+        internal static RibbonButton[] StartAddIn(Excel.Application excel, JiraStandInFixture jira, out ThisAddIn addIn)
         {
-            var addIn = new ThisAddIn { Application = excel };
+            addIn = new ThisAddIn { Application = excel };
             var buttons = addIn.Start().SelectMany(r => r.Tabs).SelectMany(t => t.Groups).SelectMany(g => g.Items).OfType<RibbonButton>().ToArray();
             var session = VstoJiraApiIoC.Container.GetInstance<Configuration>();
             session.ConfigurationName = "stand-in";
@@ -31,7 +31,7 @@ namespace VstoJira.Tests.AddIn
             {
                 var excel = new Excel.Application();
                 excel.AddWorkbook("Book1");
-                var buttons = StartAddIn(excel, jira);
+                var buttons = StartAddIn(excel, jira, out _);
 
                 Assert.Equal(new[] { "Load_Data", "Upload_Data", "Check", "Refresh", "Settings", "About", "Help" }, buttons.Select(b => b.Name));
                 Assert.Equal(new[] { "Load", "Upload", "Settings" }, buttons.Where(b => b.Enabled).Select(b => b.Label).Take(3));

@@ -14,7 +14,7 @@ namespace VstoJira.Api.Extentions
 
          if ( fields != null )
          {
-            var reletedDefinition = definitions.FirstOrDefault(o => o.FieldType == FieldType.RequirementPath);
+            var reletedDefinition = definitions.FirstOrDefault(o => o.FieldType == FieldType.RequirementPath && fields.Contains(o.FieldName));
 
             if (reletedDefinition != null)
             {

@@ -44,7 +44,7 @@ namespace VstoJira.Api.Views
             sheet.Cells[2, 10].Value2 = "Selected Tab";
             sheet.Cells[2, 11].Value2 = "Enabled Settings";
 
-            sheet.Cells[3, 1].Value2 = excelApp.ActiveWorkbook.Sheets[excelApp.ActiveSheet.index].name;
+            sheet.Cells[3, 1].Value2 = excelApp.ActiveWorkbook.Sheets[originalIndex].name;
             sheet.Cells[3, 2].Value2 = _configHelper.GetCurrentlySelectedConfigurationFromSession().ConfigurationName;
 
             sheet.Cells[3, 3].Value2 = _configHelper.GetCurrentlySelectedConfigurationFromSession().JiraUri().ToString();

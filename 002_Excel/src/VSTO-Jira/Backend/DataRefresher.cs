@@ -182,8 +182,8 @@ namespace Vsto.Jira.Plugin.Excel.Backend
 
             object[,] data = ExcelContentToData.ReadUsedRangeToData(worksheet);
 
-            var noColums = data.GetUpperBound(1);
-            var noRows = data.GetUpperBound(0);
+            var noColums = data.GetUpperBound(1) + 1; // the reader gives a 0-based array
+            var noRows = data.GetUpperBound(0) + 1;
 
             if (noColums == 1 && noRows == 1)
             {

@@ -176,7 +176,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                                                          
             // if Fields contain requirementPath
             bool reqPathInFields = result.Data.Fields.Any(m => m == "Requirement Path" ||
-                                                               m == "Requirement Path (split-up)" ||
+                                                               m == "Requirement Path(split - up)" ||
                                                                m == "(not selectable req path)") 
                                    || _fieldsHelper._fieldDefinitions.ContainsRequirementPath(result.Data.Fields);
 
@@ -276,7 +276,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                 .Where(issueKey => !string.IsNullOrWhiteSpace(issueKey)).Distinct().ToList();
             bool hasSplitPath = _fieldValidationService.ListOfFieldsHasSplitRequirementPath(result.Data.Fields);
             bool reqPathInFields = result.Data.Fields.Any(m => (m == "Requirement Path" ||
-                                                               m == "Requirement Path (split-up)") || hasSplitPath);
+                                                               m == "Requirement Path(split - up)") || hasSplitPath);
             List<JiraIssue> repositoryIssues = jiraConnection.FetchIssuesByIssueKeys(updater, issueKeyList, reqPathInFields);
 
             if (updater != null && updater.IsCancelled)
