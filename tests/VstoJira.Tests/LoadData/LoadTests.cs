@@ -20,6 +20,10 @@ namespace VstoJira.Tests.LoadData
         private readonly RibbonButton[] _buttons;
         private readonly ThisAddIn _addIn;
 
+        internal ThisAddIn AddIn => _addIn;
+
+        internal JiraStandInFixture Jira => _jira;
+
         public LoadTests()
         {
             _excel.AddWorkbook("Book1");
@@ -32,7 +36,7 @@ namespace VstoJira.Tests.LoadData
         /// Loads as the ribbon does once the wizard closed with OK (the licence check before the wizard refuses
         /// against the stand-in): the wizard's result, then the metadata sheet and the add-in's populate handler.
         /// </summary>
-        private Excel.Worksheet Load(LoadDataConfigurationType type, string jql, string sorting, params string[] fields)
+        internal Excel.Worksheet Load(LoadDataConfigurationType type, string jql, string sorting, params string[] fields)
         {
             var session = VstoJiraApiIoC.Container.GetInstance<VstoJira.Api.Configuration>();
             session.SortingType = sorting; // as the wizard's sorting page sets it

@@ -244,7 +244,7 @@ namespace VstoJira.Api.Views
             {
                 if (!requiredFieldPaths.Any(m => m.Equals(fieldpath)) &&
                     !availableFieldsInCreateScreen.Any(m => m.Field.DisplayName.Equals(fieldpath)) &&
-                    !VstoConstants.requiredExcelFieldsKeys.Any(m => m.Equals(fieldpath)))
+                    !VstoConstants.requiredExcelFieldsKeys.Any(m => m.Split('.')[0].Equals(fieldpath))) // the issue holds "project.key" as project { key }
                 {
                     result.Data.Fields.Remove(fieldpath);
                     _jiraIssueFieldsHelper.GetFieldKey(originalResult.Data.Fields[n]);
