@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace VstoJira.Tests
 {
     /// <summary>
-    /// Closes every window that opens while it watches (message boxes included), answering Yes or OK where
+    /// Closes every window but the progress window that opens while it watches (message boxes included), answering Yes or OK where
     /// the window offers it, and keeps their texts.
     /// </summary>
     public sealed class DialogCloser : IDisposable
@@ -33,7 +33,7 @@ namespace VstoJira.Tests
             while (!_stop)
             {
                 Thread.Sleep(100);
-                foreach (Form form in Application.OpenForms.Cast<Form>().Except(_open).ToList())
+                foreach (Form form in Application.OpenForms.Cast<Form>().Except(_open).Where(f => !(f is VstoJira.Api.Screens.ProgressForm)).ToList()) // the progress window closes itself
                 {
                     try
                     {

@@ -57,7 +57,14 @@ namespace VstoJira.Plugin.Excel
                     container.GetInstance<IJiraIssueFieldValidationService>(), container.GetInstance<IJiraRestProjectService>());
                 try
                 {
-                    highlighter.HighlightChanges(ActiveSheet, updater, updater.CreateNewCancelToken());
+                    var result = highlighter.HighlightChanges(ActiveSheet, updater, updater.CreateNewCancelToken());
+                    if (result.Status == JiraIOStatus.Error && !string.IsNullOrWhiteSpace(result.Message))
+                    {
+                        // reported as the ribbon reports a failed upload
+                        updater.CloseUpdater();
+                        System.Windows.Forms.MessageBox.Show(result.Message, container.GetInstance<ILanguageHelper>().GetString("Error"),
+                            System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    }
                 }
                 finally
                 {

@@ -24,6 +24,8 @@ namespace VstoJira.Tests.LoadData
 
         internal JiraStandInFixture Jira => _jira;
 
+        internal RibbonButton[] Buttons => _buttons;
+
         public LoadTests()
         {
             _excel.AddWorkbook("Book1");
