@@ -38,9 +38,10 @@ namespace VstoJira.Tests.AddIn
                 using (var dialogs = new DialogCloser())
                 {
                     buttons[0].PerformClick();
+                    buttons[1].PerformClick();
                     buttons[5].PerformClick();
                     dialogs.Dispose();
-                    Assert.Contains("Plugin License Error: OK", dialogs.Closed);
+                    Assert.Equal(2, dialogs.Closed.Count(d => d == "Plugin License Error: OK"));
                     Assert.Contains(dialogs.Closed, d => d.Contains("Office To Jira Integration"));
                 }
                 Assert.Null(((Excel.Worksheet)excel.ActiveSheet).UsedRange.Value2);
