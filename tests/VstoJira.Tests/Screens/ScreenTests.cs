@@ -63,6 +63,12 @@ namespace VstoJira.Tests.Screens
                 login.Show();
                 var account = Control<VstoJira.Api.Screens.controls.AccountControl>(login, "accountControl");
                 Assert.Equal(_addIn.Jira.Server.BaseUrl, account.txtServer.Text);
+                AddInContainer.PumpUntil(() => account.txtPassword.Visible);
+                var bounds = account.txtPassword.Bounds;
+                for (var parent = account.txtPassword.Parent; parent != login.Parent; bounds.Offset(parent.Location), parent = parent.Parent)
+                {
+                    Assert.True(parent.ClientRectangle.Contains(bounds), "the password box lies outside " + parent.Name);
+                }
                 account.txtPassword.Text = "admin";
                 Control<Button>(login, "btnContinue").PerformClick();
                 Assert.Equal(DialogResult.OK, login.DialogResult);

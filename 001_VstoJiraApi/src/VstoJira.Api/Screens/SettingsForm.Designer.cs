@@ -75,7 +75,7 @@ namespace VstoJira.Api.Screens
             // 
             this.accountControl.Location = new System.Drawing.Point(204, 104);
             this.accountControl.Name = "accountControl";
-            this.accountControl.Size = new System.Drawing.Size(343, 260);
+            this.accountControl.Size = new System.Drawing.Size(392, 260);
             this.accountControl.TabIndex = 2;
             // 
             // grpOptions
@@ -174,7 +174,7 @@ namespace VstoJira.Api.Screens
             // 
             this.AcceptButton = this.btnOk;
             this.CancelButton = this.btnCancel;
-            this.ClientSize = new System.Drawing.Size(584, 527);
+            this.ClientSize = new System.Drawing.Size(600, 527);
             this.Controls.Add(this.lblHeader);
             this.Controls.Add(this.lblConnectionDescription);
             this.Controls.Add(this.lbxConnections);

@@ -87,7 +87,7 @@ namespace VstoJira.Plugin.Excel.Forms
             // 
             // btnCancel
             // 
-            this.btnCancel.Location = new System.Drawing.Point(12, 226);
+            this.btnCancel.Location = new System.Drawing.Point(12, 342);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(75, 23);
             this.btnCancel.TabIndex = 17;
@@ -97,7 +97,7 @@ namespace VstoJira.Plugin.Excel.Forms
             // 
             // btnContinue
             // 
-            this.btnContinue.Location = new System.Drawing.Point(272, 226);
+            this.btnContinue.Location = new System.Drawing.Point(272, 342);
             this.btnContinue.Name = "btnContinue";
             this.btnContinue.Size = new System.Drawing.Size(75, 23);
             this.btnContinue.TabIndex = 18;
@@ -110,14 +110,14 @@ namespace VstoJira.Plugin.Excel.Forms
             this.accountControl.Location = new System.Drawing.Point(11, 74);
             this.accountControl.Margin = new System.Windows.Forms.Padding(2);
             this.accountControl.Name = "accountControl";
-            this.accountControl.Size = new System.Drawing.Size(336, 147);
+            this.accountControl.Size = new System.Drawing.Size(392, 262);
             this.accountControl.TabIndex = 0;
             // 
             // BasicLoginForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(359, 261);
+            this.ClientSize = new System.Drawing.Size(359, 377);
             this.Controls.Add(this.btnContinue);
             this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.pnlHeader);
