@@ -58,6 +58,13 @@ namespace VstoJira.Tests.LoadData
             var selected = Field<DragDropListBox>(fieldsPage, "lbxSelectedFields");
             AddInContainer.PumpUntil(() => !source.IsDataLoadingAsync && source.Items.Count > 0);
             Assert.Equal(new[] { "Key", "Project Key", "Issue Type", "Summary" }, selected.Items.Cast<JiraIssueFieldDefinition>().Select(d => d.FieldName));
+            using (var bitmap = new System.Drawing.Bitmap(10, 10))
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                var draw = new DrawListViewItemEventArgs(graphics, source.Items[0], source.Items[0].Bounds, 0, 0);
+                Call(source, "OnDrawItem", draw);
+                Assert.True(draw.DrawDefault);
+            }
             foreach (ListViewItem item in source.Items.Cast<ListViewItem>().Where(i => i.Text == "Priority" || i.Text == "Severity"))
             {
                 item.Selected = true;

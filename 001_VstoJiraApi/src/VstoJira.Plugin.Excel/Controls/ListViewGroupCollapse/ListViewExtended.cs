@@ -98,6 +98,25 @@ namespace VstoJira.Plugin.Excel.Controls.ListViewGroupCollapse
             Dropped?.Invoke(this, e);
         }
 
+        /// <summary>The page turns owner drawing on; the items, sub-items and headers keep the system's drawing.</summary>
+        protected override void OnDrawItem(DrawListViewItemEventArgs e)
+        {
+            e.DrawDefault = true;
+            base.OnDrawItem(e);
+        }
+
+        protected override void OnDrawSubItem(DrawListViewSubItemEventArgs e)
+        {
+            e.DrawDefault = true;
+            base.OnDrawSubItem(e);
+        }
+
+        protected override void OnDrawColumnHeader(DrawListViewColumnHeaderEventArgs e)
+        {
+            e.DrawDefault = true;
+            base.OnDrawColumnHeader(e);
+        }
+
         protected override void OnItemDrag(ItemDragEventArgs e)
         {
             base.OnItemDrag(e);
