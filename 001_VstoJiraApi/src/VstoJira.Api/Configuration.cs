@@ -18,6 +18,7 @@ namespace VstoJira.Api
             Compare = new CompareConfiguration();
             Display = new DisplayConfiguration();
             MaxComments = 10;
+            SortingType = Models.SortingType.None.ToString(); // the sorting page's default, for a wizard finished before it
         }
 
         public string ConfigurationName { get; set; }

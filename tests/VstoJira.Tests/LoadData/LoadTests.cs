@@ -41,7 +41,7 @@ namespace VstoJira.Tests.LoadData
         internal Excel.Worksheet Load(LoadDataConfigurationType type, string jql, string sorting, params string[] fields)
         {
             var session = VstoJiraApiIoC.Container.GetInstance<VstoJira.Api.Configuration>();
-            session.SortingType = sorting; // as the wizard's sorting page sets it
+            if (sorting != null) session.SortingType = sorting; // as the wizard's sorting page sets it; null: finished before it
             session.ProjectKeyR4JSelectedForSorting = "TP";
             session.ProjectNameR4JSelectedForSorting = "Test Project";
             var wizard = VstoJiraApiIoC.Container.GetInstance<LoadDataWizardForm>();
@@ -84,7 +84,7 @@ namespace VstoJira.Tests.LoadData
         [Fact]
         public void RefreshPicksUpAChangeAndAnEmptyResultLeavesTheHeader()
         {
-            var sheet = Load(LoadDataConfigurationType.Jql, "project = TP AND issuetype = Bug", "None", "Key", "Summary");
+            var sheet = Load(LoadDataConfigurationType.Jql, "project = TP AND issuetype = Bug", null, "Key", "Summary");
             Assert.Equal(new[] { new[] { "Key", "Summary" }, new[] { "TP-3", "Login fails with umlauts" } }, Cells(sheet));
 
             _jira.Server.Issue("TP-3")["fields"]["summary"] = "Login fails with accents";
