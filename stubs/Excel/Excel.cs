@@ -499,6 +499,13 @@ namespace Microsoft.Office.Interop.Excel
             get { return _range.FirstCell.InteriorColor; }
             set { _range.ForEachCell(c => c.InteriorColor = Convert.ToInt32(value)); }
         }
+
+        /// <summary>A palette index; xlColorIndexNone clears the fill.</summary>
+        public dynamic ColorIndex
+        {
+            get { return _range.FirstCell.InteriorColor; }
+            set { _range.ForEachCell(c => c.InteriorColor = Convert.ToInt32(value)); }
+        }
     }
 
     public class Borders

@@ -517,7 +517,7 @@ namespace VstoJira.Api.R4JCloudConnections
             {
                 jsonValidator = System.Text.Json.JsonDocument.Parse(response.Content);
             }
-            catch { }
+            catch (Exception ex) { throw new Exception("R4JCloud: " + ex.Message, ex); }
             
             JiraCloudResponse<IssueDetailsWithSummary> result = new JiraCloudResponse<IssueDetailsWithSummary>();
             result.issues = new List<IssueDetailsWithSummary>();
@@ -551,6 +551,7 @@ namespace VstoJira.Api.R4JCloudConnections
                 result.issues.Add(issue);
             }
 
+            jsonValidator.Dispose();
             return result;
         }
 

@@ -348,6 +348,8 @@ namespace dotNETApiForJiraLib.Atlassian
             }                                   
 
             var httpReq = req as HttpWebRequest;
+            if (httpReq != null)
+                httpReq.CookieContainer = new CookieContainer();
             if (this._cookieData != null)
             {
                 AddCookieToContainer(httpReq);
@@ -400,7 +402,7 @@ namespace dotNETApiForJiraLib.Atlassian
             }
             foreach (KeyValuePair<string, string> p in this._cookieData.Values)
             {
-                httpReq.CookieContainer.Add(new Cookie(p.Key, p.Value));
+                httpReq.CookieContainer.Add(new Cookie(p.Key, p.Value, "/", httpReq.RequestUri.Host));
             }
         }
 

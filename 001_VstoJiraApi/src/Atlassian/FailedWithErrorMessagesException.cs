@@ -14,7 +14,8 @@ namespace dotNETApiForJiraLib.Atlassian
         protected FailedWithErrorMessagesException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
-
+            this._errors = new List<KeyValuePair<string, string>>();
+            this._messages = new List<string>();
         }
         internal FailedWithErrorMessagesException()
             : base()

@@ -83,7 +83,7 @@ namespace dotNETApiForJiraLib.Atlassian
             }
             if (content.Length > 3)
             {
-                content = content.Remove(content.Length - 3); // Not exactly .NET acceptable ISO format - remove offset seconds value - only available in .NET 4.5+
+                content = System.Text.RegularExpressions.Regex.Replace(content, @"([+-]\d\d)(\d\d)$", "$1:$2"); // Not exactly .NET acceptable ISO format - the offset +hhmm needs a colon before its minutes
             } 
             DateTime dateTimeOut;
             if (DateTime.TryParse(content, _formatIsoDateTime, DateTimeStyles.AssumeUniversal, out dateTimeOut))
@@ -116,7 +116,7 @@ namespace dotNETApiForJiraLib.Atlassian
                 return default(DateTime);
             }            
             DateTime dataOut;
-            if (DateTime.TryParse(content, _formatIsoDate, DateTimeStyles.AssumeUniversal, out dataOut))
+            if (DateTime.TryParse(content, _formatIsoDate, DateTimeStyles.None, out dataOut))
             {
                 return dataOut;
             }

@@ -131,7 +131,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                     }
                     else
                     {
-                        cellWithNoKey.Interior.Color = Excel.XlColorIndex.xlColorIndexNone;
+                        cellWithNoKey.Interior.ColorIndex = Excel.XlColorIndex.xlColorIndexNone;
                     }
                 }
             }
@@ -608,11 +608,12 @@ namespace Vsto.Jira.Plugin.Excel.Backend
 
             FormatExcelColumns(includedFields, updater);
 
-            if (this._totalRows < 1 || this._totalColumns <= 1)
+            if (this._totalRows < 1 || this._totalColumns < 1)
             {
                 _log.ErrorFormat("Write data is faulted. \r\n Data Entries: {0} \r\n Fields: {1}", data.GetLength(0), string.Join(",", includedFields));
                 _totalColumns = 4;
                 _totalRows = 1;
+                data = new object[_totalRows, _totalColumns];
             }
 
             LoggingHelper.ExecuteAction(() =>
@@ -669,7 +670,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
 
             // The color of the column must be re-set.
             SetColors(readOnlyHeader);
-            while ((counter < _totalColumns) && (_updater != null && !_updater.IsCancelled))
+            while ((counter < _totalColumns) && counter < excelColumns.Count && (_updater != null && !_updater.IsCancelled))
             {
                 PulseMessagePump();
                 var field = excelColumns[counter];
@@ -718,7 +719,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                         break;
                     }
                 }
-                _updater.UpdateProgress((int)i, _totalRows - 1, "Writing Data", allowCancel: false);
+                _updater?.UpdateProgress((int)i, _totalRows - 1, "Writing Data", allowCancel: false);
                 PulseMessagePump();
 
                 if (IsNullOrCancelled())
@@ -774,7 +775,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
         {
             for (int i = 0; i < _totalColumns; i++)
             {
-                if (fieldData[0, i].Equals(KEYCOLUMNNAME))
+                if (Equals(fieldData[0, i], KEYCOLUMNNAME))
                 {
                     return i;
                 }
@@ -793,7 +794,6 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             {
                 do
                 {
-                    counter++;
                     var fieldDef = _fieldDefinitions.FirstOrDefault(o => o.FieldName == fields[counter]);
                     if (fieldDef != null)
                     {
@@ -807,10 +807,11 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                         int counterCorrected = addOne ? counter - 1 : counter;
                         FormatExcelColumn(fieldDef, counterCorrected);
                     }
-                } while (counter < fields.Count - 1 && !_updater.IsCancelled);
+                    counter++;
+                } while (counter < fields.Count && !_updater.IsCancelled);
             }
 
-            updater.UpdateProgress(counter + 1, fields.Count, "Formatting Columns", allowCancel: false);
+            updater?.UpdateProgress(counter, fields.Count, "Formatting Columns", allowCancel: false);
         }
 
         private void FormatExcelColumn(JiraIssueFieldDefinition fieldDef, int counter)
@@ -850,8 +851,8 @@ namespace Vsto.Jira.Plugin.Excel.Backend
 
         private string CreateFormatString(Dataformat excelFormat)
         {
-            string digit_delimiter = CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator;
-            string decimal_seperator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            string digit_delimiter = CultureInfo.InvariantCulture.NumberFormat.NumberGroupSeparator; // NumberFormat takes the English codes
+            string decimal_seperator = CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator;
 
             string formatString = "";
             switch (excelFormat)

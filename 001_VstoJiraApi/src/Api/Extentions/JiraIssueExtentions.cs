@@ -44,7 +44,7 @@ namespace VstoJira.Api.Extentions
             }
             else if ( jiraFieldName.Contains("issuetype") )
             {
-               isObjectEqual = string.Join("", valueFromLocal) == string.Join("", valueFromApi);
+               isObjectEqual = string.Join("", ((valueFromLocal as IEnumerable) ?? new[] { valueFromLocal }).Cast<object>()) == string.Join("", ((valueFromApi as IEnumerable) ?? new[] { valueFromApi }).Cast<object>());
             }
             else if ( definition.FieldName == "Development" )
             {
@@ -78,7 +78,7 @@ namespace VstoJira.Api.Extentions
               return CompareValuesAreEqual(compare, cmpValue);
           }
 
-          return oOriginalFieldValue == oCompareFieldValue;
+          return oOriginalFieldValue == oCompareFieldValue || Newtonsoft.Json.JsonConvert.SerializeObject(oOriginalFieldValue) == Newtonsoft.Json.JsonConvert.SerializeObject(oCompareFieldValue);
       }
 
       private static bool CompareValuesAreEqual(IComparable compare, object cmpValue)
@@ -228,7 +228,7 @@ namespace VstoJira.Api.Extentions
       private static IEnumerable<string> ParseDevelopmentFieldValue(object obj)
       {
           var result =
-              from ss in obj.ToString().Split('@')
+              from ss in Convert.ToString(obj).Split('@')
               select ss.Split('[') into x
               let resultLengh = x.Length == 1
                   ? x.Select(item => item.Trim()).ToList()

@@ -8,9 +8,10 @@ namespace VstoJira.Api.Extentions
     public static string ToString(this List<string> list, string separator)
     {
       StringBuilder returnValue = new StringBuilder();
+      int index = 0;
       foreach (string item in list)
       {
-        if (returnValue.Length == 0)
+        if (index++ == 0)
         {
           returnValue.Append(item);
         }

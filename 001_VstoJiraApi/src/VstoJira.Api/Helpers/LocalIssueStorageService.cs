@@ -38,7 +38,8 @@ namespace VstoJira.Api.Helpers
             if (!_issuesByProject.TryGetValue(projectKey, out issues))
             {
                 issues = _issueService.GetAllIssuesByProjectKeyAsync(new List<string> { projectKey }, updater, includeRequirementPath, includeAllIssues).Result;
-                _issuesByProject[projectKey] = issues;
+                if (includeRequirementPath && includeAllIssues)
+                    _issuesByProject[projectKey] = issues; // a reduced list would stand in for the full one
             }
             return issues;
         }

@@ -252,7 +252,7 @@ namespace VstoJira.Api.JiraRestServices
                 issue.Id = XmlConvert.ToInt32(issueNode.SelectSingleNode("id").InnerText);
                 issue.IssueId = XmlConvert.ToInt32(issueNode.SelectSingleNode("issueId").InnerText);
                 issue.IssueKey = issueNode.SelectSingleNode("key").InnerText;
-                if (issueNode.SelectSingleNode("childReqs").SelectSingleNode("childReq") != null)
+                if (issueNode.SelectSingleNode("childReqs")?.SelectSingleNode("childReq") != null)
                 {
                     XmlNode childrenNode = issueNode.SelectSingleNode("childReqs");
                     List<ChildRequirementIssue> childList = new List<ChildRequirementIssue>();
@@ -328,7 +328,7 @@ namespace VstoJira.Api.JiraRestServices
                     List<RequirementPathIssueInfo> childRequirementPathIssueInfoList = new List<RequirementPathIssueInfo>();
                     foreach (var child in issue.ChildList)
                     {
-                        SetPathList(string.Format("{0}\\{1}", path, issue.IssueKey), child, ref childRequirementPathIssueInfoList);
+                        SetPathList(string.Format("{0}\\{1}", projectName + path, issue.IssueKey), child, ref childRequirementPathIssueInfoList);
                     }
                     rpii.ChildPathList = childRequirementPathIssueInfoList;
                     foreach (var childs in rpii.ChildPathList)

@@ -197,7 +197,7 @@ namespace VstoJira.Api.R4JServerAPIv2
             }
 
             // Check for error in response
-            if (response.StatusCode == HttpStatusCode.NotFound)
+            if (!response.IsSuccessful)
             {
                 return new RestApiErrorMessage(String.Format(_languageHelper.GetString("Error_While_Adding_Node_To_R4JC"), keyOfissueToAddOrUpdate, keyOfTargetParentIssue), null);
             }
@@ -259,9 +259,10 @@ namespace VstoJira.Api.R4JServerAPIv2
         {
             DateTime startTimeCheckPath = DateTime.Now;
             var localFoldersIds = listFoldersIds;
+            int segmentIndex = 0;
             foreach (var innerReqPath in localRequirementPath)
             {
-                if (localRequirementPath.IndexOf(innerReqPath) != 0)
+                if (segmentIndex++ != 0)
                 {
                     var folderFound = foldersNodes.Count > 0 ? foldersNodes.Find(f => f.name == innerReqPath) : null;
 
@@ -331,7 +332,7 @@ namespace VstoJira.Api.R4JServerAPIv2
             CheckIfResponseIsForbiddenOrUnauthorized(response, json);
 
             // Check for error in response
-            if (response.StatusCode == HttpStatusCode.NotFound)
+            if (!response.IsSuccessful)
             {
                 return new RestApiErrorMessage(String.Format(_languageHelper.GetString("Error_While_Adding_Node_To_R4JC"), keyOfissueToAddOrUpdate, keyOfTargetParentIssue), null);
             }

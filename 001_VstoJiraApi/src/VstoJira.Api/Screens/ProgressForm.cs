@@ -20,12 +20,14 @@ namespace VstoJira.Api.Screens
             InitializeComponent();
             Text = _languageHelper.GetString("Progress");
             btnCancel.Text = _languageHelper.GetString("Cancel");
+            CreateHandle(); // so that a worker thread reporting before the first Show is sent to this thread
         }
 
+        private bool _disableCancelButton;
         public bool DisableCancelButton
         {
-            get { return !btnCancel.Enabled; }
-            set { OnUI(() => btnCancel.Enabled = !value); }
+            get { return _disableCancelButton; }
+            set { _disableCancelButton = value; OnUI(() => btnCancel.Enabled = !value); }
         }
 
         public bool IsCancelled { get; set; }
@@ -67,7 +69,7 @@ namespace VstoJira.Api.Screens
                 progressBar.Maximum = Math.Max(max, 1);
                 progressBar.Value = Math.Max(0, Math.Min(current, progressBar.Maximum));
                 lblMessage.Text = customMsg || max <= 0 ? msg : $"{msg} ({current}/{max})";
-                btnCancel.Enabled = allowCancel;
+                btnCancel.Enabled = allowCancel && !_disableCancelButton;
                 Application.DoEvents();
             });
         }

@@ -196,7 +196,6 @@ namespace VstoJira.Api.Screens
 
         private void btnSaveAs_Click(object sender, EventArgs e)
         {
-            lbxConnections.ClearSelected();
             SaveConnection(true);
         }
 

@@ -49,11 +49,12 @@ namespace VstoJira.Api.Services
 
                     if (oExistingIssue != null)
                     {
-                        if (oExistingIssue.GetDifferences(oMyIssue, oFieldDefinitionsToCompare).Any())
+                        var differences = oExistingIssue.GetDifferences(oMyIssue, oFieldDefinitionsToCompare).Select(d => d.FieldDefinition).ToList();
+                        if (differences.Any())
                         {
                             oResult.Add(new JiraIssueFieldComparisonItem()
                             {
-                                FieldDifference = oFieldDefinitionsToCompare,
+                                FieldDifference = differences,
                                 NewIssue = oMyIssue,
                                 IssueFromServer = oExistingIssue
                             });

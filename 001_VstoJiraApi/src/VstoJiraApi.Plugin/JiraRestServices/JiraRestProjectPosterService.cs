@@ -400,7 +400,7 @@ namespace VstoJira.Api.JiraRestServices
                             listCreatedIssues.Enqueue(t.Result);
                             return t.Result;
                         },
-                    taskScheduler);
+                    taskScheduler).Wait();
 
                 task.Wait();                    
                
@@ -445,7 +445,7 @@ namespace VstoJira.Api.JiraRestServices
             _serverIssuesByProject = new LocalIssueStorageService(_issueService);
             foreach (var project in uniqueProjects)
             {
-                _serverIssuesByProject.AssignIssueListToProjectKey(project, issuesFromServer.Where(x => x.GetKey().Contains(project)).ToList());
+                _serverIssuesByProject.AssignIssueListToProjectKey(project, issuesFromServer.Where(x => x.GetKey().StartsWith(project + "-")).ToList());
             }
         }
 
@@ -795,7 +795,7 @@ namespace VstoJira.Api.JiraRestServices
                     {
                         WriteRequestToLog("POST", string.Format("rest/api/2/issue/{0}/comment", pathToExportConfiguration.IssueKey), CommentTransformer.Create(new CreateComment(comment)));
                     }
-                    pathToExportConfiguration.Client.CreateAsync(new CreateComment(comment), pathToExportConfiguration.IssueKey);
+                    pathToExportConfiguration.Client.CreateAsync(new CreateComment(comment), pathToExportConfiguration.IssueKey).Wait();
                     result.Message = LanguageHelper.GetString("Comment_Successfully_Added");
                 }
 
@@ -946,7 +946,7 @@ namespace VstoJira.Api.JiraRestServices
                     else
                     {
                         needsValidation = (fieldDefinition.DataFormatter.ConvertToString(jc.Value) ?? "") !=
-                                          (valueFromIssue.Value.ToString());
+                                          (Convert.ToString(valueFromIssue.Value));
                     }
                 }
                 else
@@ -1680,7 +1680,7 @@ namespace VstoJira.Api.JiraRestServices
                 currentProjectKeyIssues.FirstOrDefault(
                     x => x.ContainsKey("key") && x.Select(y => y.Value?.ToString().ToLower().Trim()).Contains(currentNode.ToLower()));
             
-            if (nodeKey["ProjectKey"].ToLower() != nodeKey["CurrentIssueProjectKey"])
+            if (nodeKey["ProjectKey"].ToLower() != nodeKey["CurrentIssueProjectKey"].ToLower())
             {
                 foundIssueInProjectKey =
                     this._serverIssuesByProject.GetIssueListByProjectKey(nodeKey["CurrentNodeProjectKey"],null,true,true).FirstOrDefault(

@@ -51,7 +51,7 @@ namespace VstoJira.Api.Views
 
             sheet.Cells[3, 4].Value2 = _configHelper.GetCurrentlySelectedConfigurationFromSession().User;
             
-            sheet.Cells[3, 5].Value2 = DateTime.Now.TimeOfDay.ToString();
+            sheet.Cells[3, 5].Value2 = DateTime.Now.ToString();
 
             sheet.Cells[3, 6].Value2 = _configHelper.GetCurrentlySelectedConfigurationFromSession().SelectedFields;
             sheet.Cells[3, 7].Value2 = _configHelper.GetCurrentlySelectedConfigurationFromSession().SelectedFilter;

@@ -124,6 +124,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                     updater.ShowDefaultCursor();
                     updater.CloseUpdater();
                 }
+                Globals.ThisAddIn.Application.Cursor = XlMousePointer.xlDefault;
             }
         }
 

@@ -59,7 +59,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             {
                 range.ClearComments();
             }
-            range.Interior.Color = XlColorIndex.xlColorIndexNone;
+            range.Interior.ColorIndex = XlColorIndex.xlColorIndexNone;
         }
 
         public JiraIOResult<JiraExportConfiguration> HighlightChanges(Excel.Worksheet worksheet,
@@ -91,7 +91,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
 
                 if (Validation.ValidateHeader(new Matrix2D<object>(arrarDataExcel), result))
                 {
-                    ValidateHeaders(worksheet, updater, jiraConnection, result, oConfiguration, arrarDataExcel, selectedIssues);
+                    ValidateHeaders(worksheet, updater, cancelToken, jiraConnection, result, oConfiguration, arrarDataExcel, selectedIssues);
                 }
             }
             finally
@@ -102,7 +102,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             return result;
         }
 
-        private void ValidateHeaders(Excel.Worksheet worksheet, IProgressUpdater updater, JiraConnection jiraConnection, JiraIOResult<JiraExportConfiguration> result, Configuration oConfiguration, object[,] arrayValues, List<JiraIssue> selectedIssues)
+        private void ValidateHeaders(Excel.Worksheet worksheet, IProgressUpdater updater, CancellationToken cancelToken, JiraConnection jiraConnection, JiraIOResult<JiraExportConfiguration> result, Configuration oConfiguration, object[,] arrayValues, List<JiraIssue> selectedIssues)
         {
             result.Data.Fields = _fieldsHelper.GetFieldHeaders(new Matrix2D<object>(arrayValues));
             var issuesResult = GetIssues(new Matrix2D<object>(arrayValues));
@@ -114,14 +114,13 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             if (Validation.ValidateArrayToJiraIssueResult(issuesResult, result, this.ConfigurationService) &&
                 Validation.ValidateRequiredCheckHeader(result.Data.Fields, result))
             {
-                processDiferences(worksheet, updater, jiraConnection, result, oConfiguration, selectedIssues, issuesResult);
+                processDiferences(worksheet, updater, cancelToken, jiraConnection, result, oConfiguration, selectedIssues, issuesResult);
             }
         }
 
-        private void processDiferences(Excel.Worksheet worksheet, IProgressUpdater updater, JiraConnection jiraConnection,
+        private void processDiferences(Excel.Worksheet worksheet, IProgressUpdater updater, CancellationToken cancelToken, JiraConnection jiraConnection,
             JiraIOResult<JiraExportConfiguration> result, Configuration oConfiguration, List<JiraIssue> selectedIssues, ArrayToJiraIssueResult issuesResult)
         {
-            var cancelToken = updater.CreateNewCancelToken();
             if (result.Status != JiraIOStatus.Error)
             {
                 result.Status = JiraIOStatus.Warning;
@@ -142,9 +141,9 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             foreach (JiraIOResult<JiraIssue> issueSerializationResult in issuesResult.Success)
             {
                 string r4jPrefix = issueSerializationResult.Data.GetProjectKey(false);
-                string resolvedSummaryKey = projectDictionary[r4jPrefix];
                 try
                 {
+                    string resolvedSummaryKey = projectDictionary[r4jPrefix];
                     //Checks what project if the issue is in right now in the Jira System.
                     if (issueSerializationResult.Data.ContainsKey("requirementPath") && issueSerializationResult.Data["requirementPath"] != null &&
                         !String.IsNullOrEmpty(issueSerializationResult.Data["requirementPath"].ToString()))
@@ -207,7 +206,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
 
             Excel.Range selectedRange = worksheet.Range[worksheet.UsedRange.Cells[2, 1],
                 worksheet.Cells[worksheet.UsedRange.Rows.Count, worksheet.UsedRange.Columns.Count]];
-            selectedRange.Interior.Color = XlColorIndex.xlColorIndexNone;
+            selectedRange.Interior.ColorIndex = XlColorIndex.xlColorIndexNone;
 
             if (result.Data.Fields != null && result.Data.Fields.Contains("Comments"))
             {
@@ -753,6 +752,8 @@ namespace Vsto.Jira.Plugin.Excel.Backend
         {
             diffForOrigIssueDefinitions.FieldDefinition = diffForOrigIssueDefinitions.ListFieldDefinitions
                 .FirstOrDefault(x => x.FieldName == diffForOrigIssueDefinitions.Fields[diffForOrigIssueDefinitions.RowCurrent]);
+            if (diffForOrigIssueDefinitions.FieldDefinition == null)
+                return; // a column that is no Jira field
             diffForOrigIssueDefinitions.OriginalValue = null;
             diffForOrigIssueDefinitions.ChangedValue = diffForOrigIssueDefinitions.WorksheetIssue.GetValue(diffForOrigIssueDefinitions.FieldDefinition.FieldPath);
             diffForOrigIssueDefinitions.Result.Add(new JiraIssueFieldDifferenceExcelItem(diffForOrigIssueDefinitions.WorksheetIssue,
@@ -769,9 +770,9 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                 oFieldDefinition = lstFieldDefinitions.FirstOrDefault(x => x.FieldName == fields[diffForOrigIssueNullDefinitions.RowCurrent]);
                 if (oFieldDefinition.FieldName == "Reporter" || oFieldDefinition.FieldName == "Assignee")
                 {
-                    oOriginalValue = diffForOrigIssueNullDefinitions.ListFieldDifferences.First().OriginalTextValue;
+                    oOriginalValue = diffForOrigIssueNullDefinitions.ListFieldDifferences.First(o => o.FieldDefinition.FieldName == fields[diffForOrigIssueNullDefinitions.RowCurrent]).OriginalTextValue;
                     diffForOrigIssueNullDefinitions.ChangedValue =
-                        diffForOrigIssueNullDefinitions.ListFieldDifferences.First().ChangedTextValue;
+                        diffForOrigIssueNullDefinitions.ListFieldDifferences.First(o => o.FieldDefinition.FieldName == fields[diffForOrigIssueNullDefinitions.RowCurrent]).ChangedTextValue;
                 }
                 else
                 {

@@ -81,6 +81,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend {
                     TopMost = true
                 };
                 postscreen.ShowDialog();
+                postscreen.Dispose();
 
                 output.Message = string.Empty;
                 return false;

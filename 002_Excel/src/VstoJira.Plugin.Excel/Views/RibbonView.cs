@@ -401,6 +401,8 @@ namespace VstoJira.Api.Views
 				var fieldDefinitions = VstoJiraApiIoC.Container.GetInstance<JiraIssueFieldDefinitions>();
 				if (!fieldDefinitions.ContainsTestSteps(result.Data.Fields))
 				{
+					updater.CloseUpdater();
+					ProcessJiraOriginalFields(result, jiraIoResults, updater, dtBegin, cancelToken);
 					return;
 				}
 

@@ -30,7 +30,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
             int colCount = range.Columns.Count;
             for (var i = 1; i <= range.Columns.Count; i++)
             {
-                if (string.IsNullOrEmpty(range[1, i].Value2))
+                if (string.IsNullOrEmpty(Convert.ToString(range[1, i].Value2)))
                 {
                     colCount = i - 1;
                     break;

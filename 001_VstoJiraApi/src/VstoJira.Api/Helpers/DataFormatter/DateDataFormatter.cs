@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using VstoJira.Api.Exceptions;
 using VstoJira.Api.Interface;
 using dotNETApiForJiraLib.Jira.CreateData;
@@ -14,7 +15,7 @@ namespace VstoJira.Api.Helpers.DataFormatter
                 return null;
 
             DateTime result;
-            if (!DateTime.TryParse(stringValue, out result))
+            if (!DateTime.TryParse(stringValue, CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal, out result))
                 throw UnableToParseFieldException.Get("Value {0} is not a valid date", value);
 
             return result.ToLocalTime().ToString("yyyy-MM-dd");

@@ -16,7 +16,7 @@ namespace VstoJira.Api.Helpers.DataFormatter
                 return null;
 
             List<Dictionary<string, object>> issueLinkList = new List<Dictionary<string, object>>();
-            foreach (string link in value.Split(new[] { '\n', ',' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string link in value.Split(new[] { '\r', '\n', ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 var issueLink = new Dictionary<string, object>();
                 var linkParts = link.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
@@ -33,9 +33,9 @@ namespace VstoJira.Api.Helpers.DataFormatter
                         issueLinkList.Add(issueLink);
                     }
                 }
-                else
+                else if (!string.IsNullOrWhiteSpace(link))
                 {
-                    issueLink.SetValue("tag.issueKey", link);
+                    issueLink.SetValue("tag.issueKey", link.Trim());
                     issueLinkList.Add(issueLink);
                 }
             }

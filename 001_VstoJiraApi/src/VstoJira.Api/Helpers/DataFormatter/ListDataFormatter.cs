@@ -46,7 +46,7 @@ namespace VstoJira.Api.Helpers.DataFormatter
                 stringList.Add(Convert.ToString(item));
             }
 
-            results = string.Join("", stringList);
+            results = string.Join("\n", stringList);
 
             return string.IsNullOrWhiteSpace(results) ? null : results;
         }

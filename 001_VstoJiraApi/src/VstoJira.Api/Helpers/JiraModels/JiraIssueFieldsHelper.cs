@@ -52,18 +52,20 @@ namespace VstoJira.Api.Helpers.JiraModels
            
             var hyperLinkValue = Convert.ToString(OriginalIssueLinkValue).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (var item in hyperLinkValue)
+            for (int i = 0; i < hyperLinkValue.Length; i++)
             {
+                var item = hyperLinkValue[i];
                 var replaceValue = item.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
                 if (replaceValue.Length == 2)
                 {
                     var rowNumber = replaceValue[1].Trim();
                     int row;
 
-                    if (int.TryParse(rowNumber, out row))
+                    if (int.TryParse(rowNumber, out row) && row >= 1 && row <= values.Matrix.GetLength(0))
                     {
                         var columnValue = values.Matrix[row - 1, IssueKeyColumnNumber];
-                        OriginalIssueLinkValue = Convert.ToString(OriginalIssueLinkValue).Replace(rowNumber, Convert.ToString(columnValue));
+                        hyperLinkValue[i] = replaceValue[0] + ":" + Convert.ToString(columnValue);
+                        OriginalIssueLinkValue = string.Join("\n", hyperLinkValue);
                     }
                 }
             }
@@ -85,7 +87,7 @@ namespace VstoJira.Api.Helpers.JiraModels
 
             for (int i = 0; i <= maxColumn; i++)
             {
-                if (values.Matrix[0, i].Equals("Key"))
+                if (Equals(values.Matrix[0, i], "Key"))
                 {
                     IssueKeyColumnNumber = i;
                     break;
@@ -163,7 +165,7 @@ namespace VstoJira.Api.Helpers.JiraModels
                         _logService.Error("ArrayToJiraIssues failed", ex);
                     }
                 }
-                valid = true;
+                valid = item.Status != JiraIOStatus.Error;
             }
 
             return valid;
@@ -291,6 +293,7 @@ namespace VstoJira.Api.Helpers.JiraModels
 
                 MessageBox.Show(form, string.Format(_ResourceManagerService.GetString("Unsupported_Fields_Found"), Environment.NewLine, string.Join(", ", invalidColumns.Values)),
                     _ResourceManagerService.GetString("Warning"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                form.Dispose();
 
             }
 

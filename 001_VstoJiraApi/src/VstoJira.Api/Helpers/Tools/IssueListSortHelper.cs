@@ -34,6 +34,8 @@ namespace VstoJira.Api.Helpers.Tools
                     {
                         if (!string.IsNullOrEmpty(configuration.ProjectKeyR4JSelectedForSorting))
                             lstSortedIssues = SortIssuesByR4JTree(configuration.ProjectKeyR4JSelectedForSorting, configuration.ProjectNameR4JSelectedForSorting, lstIssues);
+                        else
+                            lstSortedIssues = lstIssues;
 
                         break;
                     }

@@ -57,10 +57,13 @@ namespace VstoJira.Plugin.Excel.Controls.ListViewGroupCollapse
             }
             for (int i = 0; i < Groups.Count; i++)
             {
-                var group = new LVGROUP { cbSize = Marshal.SizeOf(typeof(LVGROUP)), mask = LVGF_STATE, iGroupId = i, stateMask = (int)state, state = (int)state };
+                // the id Windows Forms gave the group (an internal property; the position where there is none)
+                int groupId = (int?)typeof(ListViewGroup).GetProperty("ID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(Groups[i]) ?? i;
+                var allStates = ListViewGroupState.Collapsed | ListViewGroupState.Hidden | ListViewGroupState.NoHeader | ListViewGroupState.Collapsible;
+                var group = new LVGROUP { cbSize = Marshal.SizeOf(typeof(LVGROUP)), mask = LVGF_STATE, iGroupId = groupId, stateMask = (int)allStates, state = (int)state };
                 try
                 {
-                    SendMessage(Handle, LVM_SETGROUPINFO, i, ref group);
+                    SendMessage(Handle, LVM_SETGROUPINFO, groupId, ref group);
                 }
                 catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
                 {

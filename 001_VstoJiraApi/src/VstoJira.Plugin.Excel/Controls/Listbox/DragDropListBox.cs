@@ -98,7 +98,7 @@ namespace VstoJira.Plugin.Excel.Controls.Listbox
                 e.Effect = DragDropEffects.None;
                 return;
             }
-            e.Effect = source.IsDragDropCopySource && (e.KeyState & 8) != 0 ? DragDropEffects.Copy : DragDropEffects.Move;
+            e.Effect = source.IsDragDropCopySource && ((e.KeyState & 8) != 0 || !source.IsDragDropMoveSource) ? DragDropEffects.Copy : DragDropEffects.Move;
             int index = InsertIndexAt(PointToClient(new Point(e.X, e.Y)));
             if (index != _insertIndex)
             {
@@ -134,7 +134,9 @@ namespace VstoJira.Plugin.Excel.Controls.Listbox
             var operation = source == this ? DropOperation.Reorder : e.Effect == DragDropEffects.Copy ? DropOperation.CopyToHere : DropOperation.MoveToHere;
             if (operation != DropOperation.CopyToHere)
             {
-                source.RemoveSelectedItems(ref index);
+                int sourceIndex = index; // the source adjusts a row of its own list
+                source.RemoveSelectedItems(ref sourceIndex);
+                if (source == this) index = sourceIndex;
             }
             index = Math.Max(0, Math.Min(index, Items.Count));
             ClearSelected();

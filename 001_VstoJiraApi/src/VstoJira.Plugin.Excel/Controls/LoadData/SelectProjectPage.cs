@@ -234,7 +234,7 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
             }
             else
             {
-                bdsProjects.DataSource = (from JiraProjectSummary Project in CurrentProjects
+                bdsProjects.DataSource = (from JiraProjectSummary Project in CurrentProjects ?? new List<JiraProjectSummary>()
                                           where
                                               Project.Name.IndexOf(tbxProjectFilter.Text, StringComparison.OrdinalIgnoreCase) >= 0 ||
                                               Project.key.IndexOf(tbxProjectFilter.Text, StringComparison.OrdinalIgnoreCase) >= 0

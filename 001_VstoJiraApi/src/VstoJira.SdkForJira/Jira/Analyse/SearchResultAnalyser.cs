@@ -69,7 +69,7 @@ namespace dotNETApiForJiraLib.Jira.Analyse
                 }
             }
 
-            results.IsLast = results.Items.Count() < results.MaxResults;
+            results.IsLast = results.StartAt + results.Items.Count() >= results.Total;
             return results;
         }
 

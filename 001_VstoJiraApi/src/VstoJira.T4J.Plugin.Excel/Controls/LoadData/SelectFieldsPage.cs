@@ -164,7 +164,8 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
                             _initialListBoxFieldHeight = lbxSelectedFields.ItemHeight;
                         }
                         // do a quick and dirty correction on set item height based on the dpi ratio
-                        float ratio = this.CreateGraphics().DpiX / 96f;
+                        float ratio;
+                        using (var graphics = this.CreateGraphics()) ratio = graphics.DpiX / 96f;
                         int newListHeight = (int)(_initialListBoxFieldHeight * ratio);
                         lbxSelectedFields.ItemHeight = newListHeight;
 
@@ -614,16 +615,22 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
                     this.lbxSelectedFields.SelectedItems.CopyTo(selectedItems, 0);
 
                     this.lbxSelectedFields.ClearSelected();
+                    int nTop = 0; // fields already at the top stay there, and so do those right below them
                     foreach (JiraIssueFieldDefinition oDefinition in selectedItems)
                     {
                         int nPos = this.lbxSelectedFields.Items.IndexOf(oDefinition);
 
-                        if (nPos > 0)
+                        if (nPos > nTop)
                         {
                             this.lbxSelectedFields.Items[nPos] = this.lbxSelectedFields.Items[nPos - 1];
                             this.lbxSelectedFields.Items[nPos - 1] = oDefinition;
 
                             this.lbxSelectedFields.SetSelected(nPos - 1, true);
+                        }
+                        else
+                        {
+                            nTop = nPos + 1;
+                            this.lbxSelectedFields.SetSelected(nPos, true);
                         }
                     }
                 }
@@ -649,16 +656,22 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
                     this.lbxSelectedFields.SelectedItems.CopyTo(selectedItems, 0);
 
                     this.lbxSelectedFields.ClearSelected();
+                    int bottom = this.lbxSelectedFields.Items.Count - 1; // fields already at the bottom stay there, and so do those right above them
                     foreach (var item in selectedItems.Reverse())
                     {
                         int position = this.lbxSelectedFields.Items.IndexOf(item);
 
-                        if (position < this.lbxSelectedFields.Items.Count - 1)
+                        if (position < bottom)
                         {
                             this.lbxSelectedFields.Items[position] = this.lbxSelectedFields.Items[position + 1];
                             this.lbxSelectedFields.Items[position + 1] = item;
 
                             this.lbxSelectedFields.SetSelected(position + 1, true);
+                        }
+                        else
+                        {
+                            bottom = position - 1;
+                            this.lbxSelectedFields.SetSelected(position, true);
                         }
                     }
                 }

@@ -357,15 +357,21 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
                     var selectedFields = new JiraIssueFieldDefinition[lbxSelectedFields.SelectedItems.Count];
                     lbxSelectedFields.SelectedItems.CopyTo(selectedFields, 0);
                     lbxSelectedFields.ClearSelected();
+                    int top = 0; // fields already at the top stay there, and so do those right below them
 
                     foreach (JiraIssueFieldDefinition selectedField in selectedFields)
                     {
                         int index = lbxSelectedFields.Items.IndexOf(selectedField);
-                        if (index > 0)
+                        if (index > top)
                         {
                             lbxSelectedFields.Items[index] = lbxSelectedFields.Items[index - 1];
                             lbxSelectedFields.Items[index - 1] = selectedField;
                             lbxSelectedFields.SetSelected(index - 1, true);
+                        }
+                        else
+                        {
+                            top = index + 1;
+                            lbxSelectedFields.SetSelected(index, true);
                         }
                     }
                 }

@@ -208,7 +208,7 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
             }
             else 
             {
-                List<JiraProjectSummary> lstFiltered = CurrentProjects
+                List<JiraProjectSummary> lstFiltered = (CurrentProjects ?? new List<JiraProjectSummary>())
                         .Where((Project) => { return (Project.Name.IndexOf(tbxProjectFilter.Text, StringComparison.OrdinalIgnoreCase) >= 0 || Project.key.IndexOf(tbxProjectFilter.Text, StringComparison.OrdinalIgnoreCase) >= 0); }).ToList();
                 bdsProjects.DataSource = lstFiltered;
             }

@@ -9,12 +9,12 @@ namespace VstoJira.Api.Helpers.DataFormatter
    {
       public string ConvertToString(object value)
       {
-         if ( string.IsNullOrEmpty(value.ToString()) )
+         if ( string.IsNullOrEmpty(value?.ToString()) )
          {
             return null;
          }
 
-         return value.ToString().Split(',').Where(x => x.Contains("name")).Select(v => v).FirstOrDefault().Remove(0, 5);
+         return value.ToString().Split(',').Where(x => x.Contains("name")).Select(v => v).FirstOrDefault()?.Remove(0, 5);
       }
 
       public object ExcelFormat => "@";

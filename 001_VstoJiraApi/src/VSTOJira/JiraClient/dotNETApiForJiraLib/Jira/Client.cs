@@ -349,11 +349,11 @@ namespace dotNETApiForJiraLib.Jira
         {
             var queryUrl = string.Empty;
             if (!string.IsNullOrWhiteSpace(projectKeyOrId))
-                queryUrl += $"{(string.IsNullOrWhiteSpace(queryUrl)?"?":"&")}projectKeyOrId={projectKeyOrId}";
+                queryUrl += $"{(string.IsNullOrWhiteSpace(queryUrl)?"?":"&")}projectKeyOrId={System.Web.HttpUtility.UrlEncode(projectKeyOrId)}";
             if (!string.IsNullOrWhiteSpace(type))
                 queryUrl += $"{(string.IsNullOrWhiteSpace(queryUrl) ? "?" : "&")}type={type}";
             if (!string.IsNullOrWhiteSpace(name))
-                queryUrl += $"{(string.IsNullOrWhiteSpace(queryUrl) ? "?" : "&")}name={name}";
+                queryUrl += $"{(string.IsNullOrWhiteSpace(queryUrl) ? "?" : "&")}name={System.Web.HttpUtility.UrlEncode(name)}";
             if (startAt > 0)
                 queryUrl += $"{(string.IsNullOrWhiteSpace(queryUrl) ? "?" : "&")}startAt={startAt}";
             if (maxResults > 0)
@@ -1016,7 +1016,7 @@ namespace dotNETApiForJiraLib.Jira
 		public Task RemoveFilterSharePermissionAsync(int filterId, int sharePermissionId)
         {
             var relativeUrl = $"{cPathFilter}/{filterId}/permission/{sharePermissionId}";
-            return GetHttpClient().DeleteAsync(relativeUrl);
+            return GetHttpClient().DeleteAsync(relativeUrl).ContinueWith(t => t.Result.EnsureSuccessStatusCode());
         }
 
 		private void RemoveAllFilterSharePermissions(int filterId)
@@ -1139,7 +1139,7 @@ namespace dotNETApiForJiraLib.Jira
 					if (data.SharePermissions != null)
 					{
 						RemoveAllFilterSharePermissions(Convert.ToInt32(tFilter.Result.Id));
-						data.SharePermissions.ToList().ForEach(permission => AddFilterSharePermissionAsync(Convert.ToInt32(tFilter.Result.Id), permission));
+						data.SharePermissions.ToList().ForEach(permission => AddFilterSharePermissionAsync(Convert.ToInt32(tFilter.Result.Id), permission).Wait());
 					}
 					return tFilter.Result;
 				});
@@ -1334,7 +1334,7 @@ namespace dotNETApiForJiraLib.Jira
             if (attachmentId <= 0)
                 throw new ArgumentException("attachmentId");
             var relativeResult = string.Format(cPathAttachmentFormat, attachmentId);
-            return GetHttpClient().DeleteAsync(relativeResult);
+            return GetHttpClient().DeleteAsync(relativeResult).ContinueWith(t => t.Result.EnsureSuccessStatusCode());
         }
         /// <summary>
         /// downloads attachment from JIRA
@@ -1372,7 +1372,7 @@ namespace dotNETApiForJiraLib.Jira
                 throw new ArgumentNullException("name");
             if (string.IsNullOrEmpty(name.Trim()))
                 throw new ArgumentException("name");
-            var url = string.Format("{0}?username={1}", cPathUser, name);
+            var url = string.Format("{0}?username={1}", cPathUser, System.Web.HttpUtility.UrlEncode(name));
             return GetClient()
                 .ExecuteAsync(Atlassian.Client.Method.GET, new Uri(_baseUrl, url))
                 .ContinueWith(tPair => JsonStreamToXml.ConvertToXmlDocument(tPair.Result.Key, tPair.Result.Value))

@@ -82,12 +82,12 @@ namespace VstoJira.Api.Views
 
                 // Wait until the issues are created
                 UIWaitForTask.WaitWithUIPolling(newjiraIoResults, updater);
-                UpdateNumericalReferencesToSubtaskParents(result);
                 if (cancelToken.IsCancellationRequested || updater.IsCancelled)
                 {
                     _log.Info("Create new Jira issues without R4J info canceled");
                     return null;
                 }
+                UpdateNumericalReferencesToSubtaskParents(result);
 
                 AddJiraIssueCreationResultsToDoc(result, originalResult);
             }
@@ -108,6 +108,7 @@ namespace VstoJira.Api.Views
                 {
                     // we read the first row of the used range
                     var headerRow = ((Range)sheet.UsedRange).Rows[1];
+                    columnNumber = 0; // the sheet column of the parent field; 0 while no header cell names it
 
                     foreach (Range cell in headerRow.Cells)
                     {
@@ -116,6 +117,9 @@ namespace VstoJira.Api.Views
                             columnNumber = cell.Column;
                         }
                     }
+
+                    if (columnNumber == 0)
+                        continue;
 
                     // we get the row of the actual issue, but the issue dictionary starts counting on 0, so we need to ask plus 1 to it.
                     int issueExcelRow = int.Parse(issue[KeyForExcelRow].ToString()) + 1;
@@ -140,7 +144,7 @@ namespace VstoJira.Api.Views
             {
                 int issueToCheckRow = 0;
                 // we update the issue row with the text of the issue key
-                var parentKey = result.Data.Issues.Find(x => int.TryParse(x[KeyForExcelRow].ToString(), out issueToCheckRow) && issueToCheckRow == referencedRow - 1).GetKey();
+                var parentKey = result.Data.Issues.Find(x => int.TryParse(x[KeyForExcelRow].ToString(), out issueToCheckRow) && issueToCheckRow == referencedRow - 1)?.GetKey() ?? issue.GetValue("parent.key").ToString();
                 parentCell.Value2 = parentKey;
             }
         }

@@ -52,9 +52,9 @@ namespace VstoJira.Api.Views
                     return pluginCheckerService.ValidatePlugins(configuration, true, configuration.JiraServerDeploymentType, true, out serverInfo);
                 }, ct);
 
-                var verifyResult = jtask.Result;
-
                 UIWaitForTask.WaitWithUIPolling(jtask);
+
+                var verifyResult = jtask.Result;
 
                 if (ct.IsCancellationRequested || progressForm.IsCancelled)
                 {
@@ -97,6 +97,8 @@ namespace VstoJira.Api.Views
             {
                 _log.Error($"Validations failed", ex);
                 ExceptionMessenger.Report(_msgHelper, _languageHelper, ex);
+                this._btnLoadData.Click += this._btnLoadData_Click;
+                return;
             }
             finally
             {
@@ -153,6 +155,7 @@ namespace VstoJira.Api.Views
                 }
                 catch (Exception exception)
                 {
+                    excelApp.ScreenUpdating = true;
                     OfficeExcelService.CleanUpDocument();
                     excelApp.ActiveWorkbook.Sheets[1].Select();
                     this._btnRefresh.Enabled = true;
