@@ -30,23 +30,37 @@ namespace VstoJira.Tests.Check
         [Fact]
         public void EditedCellsAreHighlightedWithTheJiraValueAndClearedWhenUndone()
         {
-            var sheet = _load.Load(LoadDataConfigurationType.Project, "project = \"TP\" ORDER BY key", "JiraKeyAscending", "Key", "Project Key", "Issue Type", "Summary", "Priority");
+            var sheet = _load.Load(LoadDataConfigurationType.Project, "project = \"TP\" ORDER BY key", "JiraKeyAscending", "Key", "Project Key", "Issue Type", "Summary", "Priority", "Assignee");
             VstoJira.Api.IoC.VstoJiraApiIoC.Container.GetInstance<VstoJira.Api.Configuration>().Compare.ShowChangesAsExcelComments = true;
             Cell(sheet, 3, 4).Value2 = "User can sign out";
             Cell(sheet, 4, 5).Value2 = "Low";
+            Cell(sheet, 4, 6).Value2 = "admin";
             Check();
 
-            var marked = Enumerable.Range(1, 5).SelectMany(r => Enumerable.Range(1, 5).Select(c => Tuple.Create(r, c)))
+            var marked = Enumerable.Range(1, 5).SelectMany(r => Enumerable.Range(1, 6).Select(c => Tuple.Create(r, c)))
                 .Where(p => Cell(sheet, p.Item1, p.Item2).Interior.Color == (double)Excel.XlRgbColor.rgbYellow).ToList();
-            Assert.Equal(new[] { Tuple.Create(3, 4), Tuple.Create(4, 5) }, marked);
+            Assert.Equal(new[] { Tuple.Create(3, 4), Tuple.Create(4, 5), Tuple.Create(4, 6) }, marked);
             Assert.Contains("User can log out", Cell(sheet, 3, 4).Comment.Text());
             Assert.Contains("Highest", Cell(sheet, 4, 5).Comment.Text());
+            Assert.DoesNotContain("Highest", Cell(sheet, 4, 6).Comment.Text()); // the assignee's own values, not the priority's
 
             Cell(sheet, 3, 4).Value2 = "User can log out";
             Cell(sheet, 4, 5).Value2 = "Highest";
             Check();
             Assert.Null(Cell(sheet, 3, 4).Comment);
             Assert.NotEqual((double)Excel.XlRgbColor.rgbYellow, Cell(sheet, 4, 5).Interior.Color);
+        }
+
+        [Fact]
+        public void NewRowsAndColumnsOutsideJiraDoNotStopTheCheck()
+        {
+            var sheet = _load.Load(LoadDataConfigurationType.Project, "project = \"TP\" ORDER BY key", "JiraKeyAscending", "Key", "Project Key", "Issue Type", "Summary");
+            Cell(sheet, 1, 5).Value2 = 2026d;
+            Cell(sheet, 6, 4).Value2 = "A new task";
+            Cell(sheet, 3, 4).Value2 = "User can sign out";
+            var shown = Check();
+            Assert.Empty(shown);
+            Assert.Equal((double)Excel.XlRgbColor.rgbYellow, Cell(sheet, 3, 4).Interior.Color);
         }
 
         [Fact]

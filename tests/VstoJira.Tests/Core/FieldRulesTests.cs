@@ -1,12 +1,16 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using dotNETApiForJiraLib.Atlassian;
 using log4net;
 using VstoJira.Api;
+using VstoJira.Api.Extentions;
 using VstoJira.Api.Helpers;
 using VstoJira.Api.Helpers.DataFormatter;
 using VstoJira.Api.Helpers.Validators;
 using VstoJira.Api.JiraModels;
 using VstoJira.Api.JiraRestServices;
+using VstoJira.Api.Services;
 using Xunit;
 
 namespace VstoJira.Tests.Core
@@ -56,5 +60,48 @@ namespace VstoJira.Tests.Core
                     new Dictionary<string, object> { { "value", "Europe" }, { "child", new Dictionary<string, object> { { "value", "Germany" } } } }));
             }
         }
+    
+        [Fact]
+        public void CellsKeepEveryValueAndDatesTheirDay()
+        {
+            Assert.Equal("auth\nui", new ListDataFormatter(null).ConvertToString(new[] { "auth", "ui" }));
+            Assert.Null(new SprintFormatter().ConvertToString(null));
+            Assert.Null(new SprintFormatter().ConvertToString(new object[0]));
+            var links = (List<Dictionary<string, object>>)new IssueLinkDataFormatter().ConvertFromString("blocks:TP-1, TP-2\r\n \n");
+            Assert.Equal(new object[] { "TP-1", "TP-2" }, links.Select(l => l.GetValue("tag.issueKey")));
+            Assert.Equal(new DateTime(2026, 12, 11, 4, 30, 0), JsonRetrieve.ToDateTime("2026-12-11T10:00:00.000+0530").ToUniversalTime());
+
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/New_York"); // west of UTC
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.Equal("2026-12-11", new DateDataFormatter().ConvertToString("2026-12-11"));
+                var datetime = new DatetimeDataFormatter();
+                Assert.Equal("2026-12-11 10:30", datetime.ConvertToString(datetime.ConvertFromString("2026-12-11 10:30")));
+                Assert.Equal(new DateTime(2026, 12, 11), JsonRetrieve.ToDate("2026-12-11"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
+        public void ComparisonNamesTheFieldsThatDiffer()
+        {
+            var definitions = new JiraIssueFieldDefinitions();
+            definitions.AddRange(new[] { "issuetype", "summary", "customfield_dev", "components" }.Select(path =>
+                new JiraIssueFieldDefinition { FieldName = path == "customfield_dev" ? "Development" : path, FieldPath = path }));
+            var mine = new JiraIssue { { "key", "TP-1" }, { "issuetype", Named("Bug") }, { "summary", "Log in" }, { "customfield_dev", null }, { "components", Named("ui") } };
+            var theirs = new JiraIssue { { "key", "TP-1" }, { "issuetype", Named("Task") }, { "summary", "Log in" }, { "customfield_dev", "{pullrequest={state=OPEN}}" }, { "components", Named("ui") } };
+
+            var item = new JiraIssueFieldComparisonService(definitions).CompareIssues(new List<JiraIssue> { mine }, new List<JiraIssue> { theirs },
+                new List<string> { "issuetype", "summary", "Development", "components" }).Single();
+            Assert.Equal(new[] { "issuetype", "Development" }, item.FieldDifference.Select(d => d.FieldName));
+        }
+
+        private static Dictionary<string, object> Named(string name) => new Dictionary<string, object> { { "name", name } };
     }
 }

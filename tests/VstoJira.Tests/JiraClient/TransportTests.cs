@@ -71,5 +71,36 @@ namespace VstoJira.Tests.JiraClient
                 listener.Stop();
             }
         }
+    
+        [Fact]
+        public void SessionCookieOfAnAnswerGoesWithTheNextRequest()
+        {
+            var listener = new HttpListener();
+            int port = new Random().Next(20000, 60000);
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            string cookie = null;
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                var first = listener.GetContext();
+                first.Response.Headers.Add("Set-Cookie", "JSESSIONID=abc; Path=/");
+                first.Response.Close();
+                var second = listener.GetContext();
+                cookie = second.Request.Headers["Cookie"];
+                second.Response.Close();
+            });
+            try
+            {
+                var client = new Client { UserName = "u", Password = "p" };
+                var url = new Uri($"http://127.0.0.1:{port}/rest/api/2/myself");
+                client.ExecuteAsync(Client.Method.GET, url).Wait();
+                client.ExecuteAsync(Client.Method.GET, url).Wait();
+                Assert.Equal("JSESSIONID=abc", cookie);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }

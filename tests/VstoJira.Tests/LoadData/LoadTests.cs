@@ -107,6 +107,30 @@ namespace VstoJira.Tests.LoadData
                 new[] { "TP-1", "Test Project", "Specification", "Authentication", "", "" },
                 new[] { "TP-4", "", "", "", "", "" },
             }, Cells(sheet));
+
+            var issues = new System.Collections.Generic.List<VstoJira.Api.JiraModels.JiraIssue> { new VstoJira.Api.JiraModels.JiraIssue { { "key", "TP-1" } } };
+            Assert.Same(issues, new VstoJira.Api.Helpers.Tools.IssueListSortHelper().SortIssues(issues, new VstoJira.Api.Configuration { SortingType = "R4JRequirementsTree" }));
+        }
+
+        [Fact]
+        public void OneFieldLoadsAndNumbersGetExcelsOwnFormatCodes()
+        {
+            var sheet = Load(LoadDataConfigurationType.Jql, "project = TP AND issuetype = Bug", null, "Key");
+            Assert.Equal(new[] { new[] { "Key" }, new[] { "TP-3" } }, Cells(sheet));
+
+            VstoJiraApiIoC.Container.GetInstance<VstoJira.Api.JiraModels.JiraIssueFieldDefinitions>().AddRange( // as the fields page adds them
+                VstoJiraApiIoC.Container.GetInstance<VstoJira.Api.Interface.ICustomFieldHelper>().GetCustomFieldsAsync().Result.Where(d => d.IsCustom));
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // comma as decimal separator
+            try
+            {
+                sheet = Load(LoadDataConfigurationType.Jql, "project = TP AND issuetype = Bug", null, "Key", "Story Points");
+                Assert.Equal("#,##0", ((Excel.Range)sheet.Cells[2, 2]).NumberFormat);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using VstoJira.Api;
@@ -47,6 +48,12 @@ namespace VstoJira.Tests.Screens
 
                 Assert.True(settings.DeleteConnection());
                 Assert.Single(settings.Connections);
+
+                settings.Connections[0].SelectedJql = "project = TP"; // a load selection, which the form does not show
+                Control<ListBox>(settings, "lbxConnections").SelectedIndex = 0;
+                Control<TextBox>(settings, "txtName").Text = "Copy";
+                Control<Button>(settings, "btnSaveAs").PerformClick();
+                Assert.Equal("project = TP", settings.Connections.Single(c => c.ConfigurationName == "Copy").SelectedJql);
                 dialogs.Dispose();
                 Assert.Equal(new[] { "Connection Successful: OK", "Test Connection failed: OK", "Unable To Save: OK", "Delete: Yes No" }, dialogs.Closed);
             }
@@ -87,6 +94,17 @@ namespace VstoJira.Tests.Screens
                 Control<Button>(progress, "btnCancel").PerformClick();
                 Assert.True(token.IsCancellationRequested);
                 Assert.True(progress.IsCancelled);
+            }
+        }
+
+        [Fact]
+        public void ProgressReportedFromAWorkerShowsOnTheFormsThread()
+        {
+            using (var progress = (ProgressForm)_addIn.Get<IProgressUpdater>())
+            {
+                System.Threading.Tasks.Task.Run(() => progress.ShowUpdater()).Wait();
+                AddInContainer.PumpUntil(() => progress.Visible);
+                Assert.False(progress.InvokeRequired);
             }
         }
     }

@@ -54,7 +54,23 @@ namespace VstoJira.Tests.Upload
                 .GetCommentIssueDictionaryAsync(new TestProgressUpdater(), issues, 10).Result;
             Assert.Equal(new[] { "Seen on Windows only.", "Reproduced" }, comments["TP-3"].Comments.Select(c => c.Body));
         }
-    
+
+        [Fact]
+        public void SheetRowsNameTheirLinkedRowsByKeyAndKeepCellErrorsOut()
+        {
+            var read = _services.FieldsHelper.ArrayToJiraIssues(new VstoJira.Api.Helpers.JiraModels.Matrix2D<object>(new object[,]
+            {
+                { null, "Key", "Project Key", "Issue Type", "Summary", "Issue Links", "Due Date" },
+                { null, "TP-1", "TP", "Requirement", "User can log in", "", "" },
+                { null, "TP-2", "TP", "Requirement", "User can log out", "blocks:2\nis blocked by:12", "" },
+                { null, "TP-3", "TP", "Bug", "Login fails", "", "someday" },
+            }));
+
+            Assert.Equal(new[] { "TP-1", "TP-2" }, read.Success.Select(r => r.Data.GetKey()));
+            Assert.Equal("blocks:TP-1\nis blocked by:12", VstoJira.Api.Helpers.DataFormatter.IssueLinkDataFormatter.ConvertIssueLinkValuesToString(read.Success[1].Data.GetValue("issuelinks")));
+            Assert.Equal("TP-3", read.Failed.Single().Data.GetKey());
+        }
+
         [Fact]
         public void RowErrorsAreReportedInTheirResults()
         {
