@@ -81,6 +81,15 @@ namespace VstoJira.Tests.LoadData
                 Call(fieldsPage, "RemoveSelectedFields");
                 AddInContainer.PumpUntil(() => dialogs.Closed.Count == 1);
             }
+            selected.ClearSelected();
+            selected.SetSelected(0, true);
+            selected.SetSelected(1, true);
+            Call(fieldsPage, "MoveFieldsUp"); // the first ones stay, in their order
+            selected.ClearSelected();
+            selected.SetSelected(4, true);
+            selected.SetSelected(5, true);
+            Call(fieldsPage, "MoveFieldsDown");
+            Assert.Equal(new[] { 4, 5 }, selected.SelectedIndices.Cast<int>());
             Assert.Equal(new[] { "Key", "Project Key", "Issue Type", "Summary", "Severity", "Priority" }, selected.Items.Cast<JiraIssueFieldDefinition>().Select(d => d.FieldName));
 
             _wizard.NextPage();
@@ -92,6 +101,31 @@ namespace VstoJira.Tests.LoadData
             Assert.Equal("project = \"TP\" ORDER BY key", result.Jql);
             Assert.Equal(new[] { "Key", "Project Key", "Issue Type", "Summary", "Severity", "Priority" }, result.IncludedFields);
             Assert.Equal("JiraKeyDescending", Enum.Parse(typeof(VstoJira.Api.Models.SortingType), _addIn.Get<Configuration>().SortingType).ToString());
+        }
+
+        [Fact]
+        public void DroppedFieldsLandWhereTheyAreLetGoAndCopyOnlyListsKeepTheirs()
+        {
+            using (var form = new Form())
+            {
+                var from = new DragDropListBox { SelectionMode = SelectionMode.MultiExtended, IsDragDropCopySource = true };
+                var to = new DragDropListBox { Top = 150 };
+                from.Items.AddRange(new object[] { "a", "b", "c" });
+                to.Items.AddRange(new object[] { "x", "y", "z" });
+                form.Controls.AddRange(new Control[] { from, to });
+                form.Show();
+                from.SetSelected(0, true);
+                from.SetSelected(1, true);
+                var belowTheItems = to.PointToScreen(new System.Drawing.Point(5, to.ClientSize.Height - 1));
+                var drag = new DragEventArgs(new DataObject(typeof(IDragDropSource).FullName, from), 0, belowTheItems.X, belowTheItems.Y,
+                    DragDropEffects.Move | DragDropEffects.Copy, DragDropEffects.Move);
+                Call(to, "OnDragDrop", drag);
+                Assert.Equal(new object[] { "x", "y", "z", "a", "b" }, to.Items.Cast<object>());
+
+                from.IsDragDropMoveSource = false;
+                Call(to, "OnDragOver", drag);
+                Assert.Equal(DragDropEffects.Copy, drag.Effect);
+            }
         }
 
         [Fact]
