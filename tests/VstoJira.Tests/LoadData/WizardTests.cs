@@ -131,6 +131,11 @@ namespace VstoJira.Tests.LoadData
         [Fact]
         public void JqlTabAcceptsOnlyAValidJql()
         {
+            var projects = Field<AutoSearchListBox>(Page, "lbxProjects");
+            Field<TextBox>(Page, "tbxProjectFilter").Text = "test";
+            Field<Button>(Page, "btnFilter").PerformClick(); // before the projects have loaded
+            AddInContainer.PumpUntil(() => !projects.IsDataLoadingAsync && projects.Items.Count == 1);
+
             Field<TabControl>(Page, "tabSelectProject").SelectedIndex = 2;
             var jql = Field<TextBox>(Page, "tbxJql");
             using (var dialogs = new DialogCloser())
