@@ -119,10 +119,10 @@ namespace VstoJira.Api.R4JServerAPIv2
             var request = NewRequestWithAuthentication(Method.GET, config, client);
             IRestResponse response = client.Execute(request);
 
-            JObject json = JObject.Parse(response.Content);
-            TreeStructure rootFolder = json.ToObject<TreeStructure>();
-
+            JObject json = response.Content.TrimStart().StartsWith("{") ? JObject.Parse(response.Content) : null;
             CheckIfResponseIsForbiddenOrUnauthorized(response, json);
+
+            TreeStructure rootFolder = json.ToObject<TreeStructure>();
 
             DateTime endTimeGetTree = DateTime.Now;
             TimeSpan duraGetTree = endTimeGetTree.Subtract(startTimeGetTree);
@@ -175,7 +175,7 @@ namespace VstoJira.Api.R4JServerAPIv2
 
             IRestResponse response = client.Execute(request);
 
-            JObject json = JObject.Parse(response.Content);        
+            JObject json = response.Content.TrimStart().StartsWith("{") ? JObject.Parse(response.Content) : null;
 
             // Check authorization
             // User might not have permission to do this operation
@@ -184,11 +184,11 @@ namespace VstoJira.Api.R4JServerAPIv2
                 string restErrorContent = string.Empty;
 
                 //Extract the content of JSON error. Content displayed in Messagebox is the same as displayed in error from rest https call, that can't be extracted from RestApiErrorMessage
-                if (json["error"] != null)
+                if (json?["error"] != null)
                 {
                     restErrorContent = json["error"].ToString();
                 }
-                else if (json["message"] != null)
+                else if (json?["message"] != null)
                 {
                     restErrorContent = json["message"].ToString();
                 }
@@ -218,10 +218,10 @@ namespace VstoJira.Api.R4JServerAPIv2
             request.AddParameter("application/json", jsonBody, ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
 
-            JObject json = JObject.Parse(response.Content);
-            FolderNode newFolderCreation = json.ToObject<FolderNode>();
-
+            JObject json = response.Content.TrimStart().StartsWith("{") ? JObject.Parse(response.Content) : null;
             CheckIfResponseIsForbiddenOrUnauthorized(response, json);
+
+            FolderNode newFolderCreation = json.ToObject<FolderNode>();
 
             DateTime createFolderEndTime = DateTime.Now;
 
@@ -354,7 +354,7 @@ namespace VstoJira.Api.R4JServerAPIv2
             IRestResponse response = client.Execute(request);
 
             // Check authorization
-            JObject json = JObject.Parse(response.Content);
+            JObject json = response.Content.TrimStart().StartsWith("{") ? JObject.Parse(response.Content) : null;
             CheckIfResponseIsForbiddenOrUnauthorized(response, json);
 
             if ((int)response.StatusCode >= 400)

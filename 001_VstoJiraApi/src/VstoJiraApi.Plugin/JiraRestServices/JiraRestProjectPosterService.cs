@@ -208,7 +208,8 @@ namespace VstoJira.Api.JiraRestServices
                             result,
                             tasks,
                             client);
-                        this.ProcessIssue(requirementPathExportConfigDefinitions, fieldsGlobal, step, projectName, tasksCreated, progressUpdater, _issueService.ProjectServiceResult, toExportConfiguration.Fields);
+                        object issueProjectName = _issueService.ProjectServiceResult.FirstOrDefault(p => p.key == Convert.ToString(entry.GetValue("project.key")))?.Name ?? projectName;
+                        this.ProcessIssue(requirementPathExportConfigDefinitions, fieldsGlobal, step, issueProjectName, tasksCreated, progressUpdater, _issueService.ProjectServiceResult, toExportConfiguration.Fields);
                     }
                 }
 

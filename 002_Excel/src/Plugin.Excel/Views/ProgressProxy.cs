@@ -13,7 +13,7 @@ namespace VstoJira.Api.Views
         {
             _progress = progress;
             _queue = new ConcurrentQueue<Step>();
-            _timer = new Timer();
+            _timer = _timer ?? new Timer();
             _timer.Tick += OnTick;
             _timer.Interval = 100;
             _timer.Start();
