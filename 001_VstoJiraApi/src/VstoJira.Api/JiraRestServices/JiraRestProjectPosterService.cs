@@ -381,16 +381,16 @@ namespace VstoJira.Api.JiraRestServices
                 {
                     WriteRequestToLog("GET", "rest/api/2/issue/createmeta/?expand=projects.issuetypes", null);
                 }
-                var res2 = pathToExportConfiguration.Client.GetProjectsWithIssueTypesAsync().Result;
+                var projectsWithIssueTypes = pathToExportConfiguration.Client.GetProjectsWithIssueTypesAsync().Result;
                 if (WriteDebugLogs)
                 {
-                    WriteResponseToLog("GET", "rest/api/2/issue/createmeta/?expand=projects.issuetypes", res2);
+                    WriteResponseToLog("GET", "rest/api/2/issue/createmeta/?expand=projects.issuetypes", projectsWithIssueTypes);
                 }
 
                 var task = this.CreateIssueAsync(
                     pathToExportConfiguration.Client,
                     fieldsGlobal,
-                    res2,
+                    projectsWithIssueTypes,
                     pathToExportConfiguration.Issue,
                     pathToExportConfiguration.ToExportConfiguration.Fields,
                     stepFnIssueUpdateOrCreate);
@@ -812,7 +812,7 @@ namespace VstoJira.Api.JiraRestServices
         private bool IsValueValid(JiraIssueFieldComparisonItem entry, JiraIssue issue, string issueKey, JiraIOResult<JiraProjectExportResult> result)
         {
             var validationSuccessful = true;
-            bool? flag = null;
+            bool? checkedFieldsValid = null;
             foreach (JiraIssueFieldDefinition fieldDefinition in entry.FieldDifference)
             {
                 bool needsValidation = this.FieldNeedsValidation(issue, entry.IssueFromServer, fieldDefinition);
@@ -827,7 +827,7 @@ namespace VstoJira.Api.JiraRestServices
 
                     validationSuccessful = GetValidationStatus(validationResult, result, issue, validationSuccessful);
 
-                    flag = validationSuccessful;
+                    checkedFieldsValid = validationSuccessful;
                 }
 
                 else if (fieldDefinition.FieldType == FieldType.ReadOnly && needsValidation)
@@ -835,12 +835,12 @@ namespace VstoJira.Api.JiraRestServices
                     if (!fieldDefinition.IncludeInRequest)
                     {
                         result.Data.IOResults.Add(IssueReadOnlyWasChanged(issue, fieldDefinition));
-                        flag = flag ?? false;
+                        checkedFieldsValid = checkedFieldsValid ?? false;
                     }
                 }
             }
 
-            validationSuccessful = flag ?? validationSuccessful;
+            validationSuccessful = checkedFieldsValid ?? validationSuccessful;
             return validationSuccessful;
         }
         #endregion

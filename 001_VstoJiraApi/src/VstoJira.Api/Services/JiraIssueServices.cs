@@ -251,9 +251,9 @@ namespace VstoJira.Api.Services
 
         private static bool IsValueAllowedInMetafield(dotNETApiForJiraLib.Jira.Data.MetaField metaField, string value, bool validValue)
         {
-            foreach (Object value_var in metaField.AllowedValues)
+            foreach (Object allowedValue in metaField.AllowedValues)
             {
-                if (string.Compare((string)((dotNETApiForJiraLib.Jira.Data.FieldComplexValue)value_var).Value, value, true) == 0)
+                if (string.Compare((string)((dotNETApiForJiraLib.Jira.Data.FieldComplexValue)allowedValue).Value, value, true) == 0)
                 {
                     validValue = true;
                     break;

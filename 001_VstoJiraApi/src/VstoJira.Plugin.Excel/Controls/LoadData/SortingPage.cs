@@ -134,9 +134,9 @@ namespace VstoJira.Plugin.Excel.Controls.LoadData
                 bool selectionSet = false;
                 foreach (object item in cbProjects.Items)
                 {
-                    if (item is KeyValuePair<string, string> item2)
+                    if (item is KeyValuePair<string, string> project)
                     {
-                        if (item2.Key == configuration.ProjectKeyR4JSelectedForSorting)
+                        if (project.Key == configuration.ProjectKeyR4JSelectedForSorting)
                         {
                             cbProjects.SelectedItem = item;
                             selectionSet = true;
