@@ -591,7 +591,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                 }
                 else if (filteredRepoIssues.Count() > 1 && fields.Contains("Test Step Name"))
                 {
-                    string testStepIdentifier = ((object)worksheetIssue.GetValue("TestStepName")).ToString();
+                    string testStepIdentifier = worksheetIssue.GetValue("TestStepName").ToString();
                     GetDifferencesWithKey(new DifferencesWithKeyDefinitions(filteredRepoIssues.FirstOrDefault(x => (string)x.GetValue("TestStepName") == testStepIdentifier), fields, diffs, lstFieldDefinitions, 
                             (int)worksheetIssue.GetValue("__xls__row__") + 1, worksheetIssue),
                         ref oFieldDefinition, ref oOriginalValue, ref oChangedValue);

@@ -114,8 +114,8 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                 {
                     Matrix2D<object> matrix2D = new Matrix2D<object>(_arrayValues);
                     result.Data.Fields = _fieldsHelper.GetFieldHeaders(matrix2D);
-                    var result2 = Validation.ValidateRequiredExportHeader(result.Data.Fields, result);
-                    if (result2)
+                    var requiredHeadersValid = Validation.ValidateRequiredExportHeader(result.Data.Fields, result);
+                    if (requiredHeadersValid)
                     {
                         var arrayToIssueResult = GetIssues(new Matrix2D<object>(_arrayValues));
                         if (result.Status != JiraIOStatus.Cancelled)

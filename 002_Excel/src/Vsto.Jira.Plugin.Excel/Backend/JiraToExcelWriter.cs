@@ -187,7 +187,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
         private void ReplaceWebLinksByIssue(Excel.Worksheet worksheet, int columnIndex, int rowIndex)
         {
             Excel.Range cellWithRequirementPath = (Excel.Range)worksheet.Cells[rowIndex, columnIndex];
-            string requirementCellContent = ((string)(cellWithRequirementPath.Value.ToString()));
+            string requirementCellContent = cellWithRequirementPath.Value.ToString();
             requirementCellContent = requirementCellContent.Replace("\r", "");
 
             //this merged cell multiple entries. let's sort them by their title
@@ -219,7 +219,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
         private void ReplaceExcelRowNumberByRequirementPathByIssue(Excel.Worksheet worksheet, int columnIndex, int rowIndex, object requirementPath)
         {
             Excel.Range cellWithRequirementPath = (Excel.Range)worksheet.Cells[rowIndex, columnIndex];
-            string _cellContent = ((string)cellWithRequirementPath.Value.ToString());
+            string _cellContent = cellWithRequirementPath.Value.ToString();
 
 
             foreach (string reqPath in Enumerable.ToList(_cellContent.Split('\n')))
@@ -719,7 +719,7 @@ namespace Vsto.Jira.Plugin.Excel.Backend
                         break;
                     }
                 }
-                _updater?.UpdateProgress((int)i, _totalRows - 1, "Writing Data", allowCancel: false);
+                _updater?.UpdateProgress(i, _totalRows - 1, "Writing Data", allowCancel: false);
                 PulseMessagePump();
 
                 if (IsNullOrCancelled())

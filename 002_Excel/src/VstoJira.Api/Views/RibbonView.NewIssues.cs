@@ -112,7 +112,7 @@ namespace VstoJira.Api.Views
 
                     foreach (Range cell in headerRow.Cells)
                     {
-                        if ((bool)(cell.Value2 == subtaskParentKeyFieldName))
+                        if (cell.Value2 == subtaskParentKeyFieldName)
                         {
                             columnNumber = cell.Column;
                         }
