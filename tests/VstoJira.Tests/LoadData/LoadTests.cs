@@ -82,6 +82,25 @@ namespace VstoJira.Tests.LoadData
         }
 
         [Fact]
+        public void WizardFinishedOnItsFirstPageLoadsTheRequiredFields()
+        {
+            var wizard = VstoJiraApiIoC.Container.GetInstance<LoadDataWizardForm>();
+            wizard.Show();
+            var projects = (Plugin.Excel.Controls.Listbox.AutoSearchListBox)wizard.CurrentPage.GetType()
+                .GetField("lbxProjects", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wizard.CurrentPage);
+            AddInContainer.PumpUntil(() => !projects.IsDataLoadingAsync && projects.Items.Count == 2);
+            projects.SelectedItem = projects.Items.Cast<VstoJira.Api.JiraModels.JiraProjectSummary>().Single(p => p.key == "TP");
+            wizard.Finish();
+            wizard.Hide();
+            var view = typeof(ThisAddIn).GetField("_ribbonView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_addIn);
+            view.GetType().GetMethod("CreateAndUpdateMetadataSheet", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { wizard, _excel });
+
+            var cells = Cells((Excel.Worksheet)_excel.ActiveSheet);
+            Assert.Equal(new[] { "Key", "Project Key", "Issue Type", "Summary" }, cells[0]);
+            Assert.Equal(new[] { "TP-1", "TP-2", "TP-3", "TP-4" }, cells.Skip(1).Select(r => r[0]));
+        }
+
+        [Fact]
         public void RefreshPicksUpAChangeAndAnEmptyResultLeavesTheHeader()
         {
             var sheet = Load(LoadDataConfigurationType.Jql, "project = TP AND issuetype = Bug", null, "Key", "Summary");

@@ -54,14 +54,21 @@ namespace VstoJira.Tests.Upload
             }
         }
 
-        [Fact]
-        public void ChangedCellAndNewRowAreSaved()
+        /// <summary>Loads TP, changes the summary of TP-2 and adds a bug with the given summary in row 6.</summary>
+        private Excel.Worksheet LoadAndChangeTp2AndAddABug(string bugSummary)
         {
             var sheet = _load.Load(LoadDataConfigurationType.Project, "project = \"TP\" ORDER BY key", "JiraKeyAscending", "Key", "Project Key", "Issue Type", "Summary");
             ((Excel.Range)sheet.Cells[3, 4]).Value2 = "User can sign out";
             ((Excel.Range)sheet.Cells[6, 2]).Value2 = "TP";
             ((Excel.Range)sheet.Cells[6, 3]).Value2 = "Bug";
-            ((Excel.Range)sheet.Cells[6, 4]).Value2 = "Logout button missing";
+            ((Excel.Range)sheet.Cells[6, 4]).Value2 = bugSummary;
+            return sheet;
+        }
+
+        [Fact]
+        public void ChangedCellAndNewRowAreSaved()
+        {
+            var sheet = LoadAndChangeTp2AndAddABug("Logout button missing");
             var shown = Upload();
 
             Assert.StartsWith("Results", Assert.Single(shown));
@@ -69,6 +76,15 @@ namespace VstoJira.Tests.Upload
             Assert.Equal("User can sign out", (string)_load.Jira.Server.Issue("TP-2")["fields"]["summary"]);
             Assert.Equal("Logout button missing", (string)_load.Jira.Server.Issue("TP-5")["fields"]["summary"]);
             Assert.Equal("TP-5", ((Excel.Range)sheet.Cells[6, 1]).Value2);
+        }
+
+        [Fact]
+        public void RefusedCreationCountsAsFailedNotCreated()
+        {
+            LoadAndChangeTp2AndAddABug(null);
+            Assert.StartsWith("Results", Assert.Single(Upload()));
+            var summary = (System.Windows.Forms.Control)typeof(JiraPosterResultForm).GetField("rtbSummary", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_results);
+            Assert.Matches(@"Updated: 1\s+Created: 0\s+Failed To Sync: 1", summary.Text);
         }
 
         [Fact]

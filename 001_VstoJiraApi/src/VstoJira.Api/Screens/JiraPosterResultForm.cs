@@ -65,7 +65,7 @@ namespace VstoJira.Api.Screens
             (() =>
                 {
                     var jiraProjectExportResult = ExportResult.Data;
-                    int created = jiraProjectExportResult.CreatedIssues.Count();
+                    int created = jiraProjectExportResult.CreatedIssues.Count(x => x.Status == JiraIOStatus.Completed);
                     int errors = jiraProjectExportResult.IOResults.Count(x => x.Status == JiraIOStatus.Error);
                     int updated = jiraProjectExportResult.IOResults.Count(x => x.Status == JiraIOStatus.Completed) - created;
 

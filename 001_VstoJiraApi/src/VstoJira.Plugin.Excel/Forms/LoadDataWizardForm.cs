@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using VstoJira.Api.Interface;
 using VstoJira.Api.JiraModels;
@@ -58,8 +59,8 @@ namespace VstoJira.Plugin.Excel.Forms
                     break;
             }
             result.IncludedFields = Global<List<string>>(FieldsPageName + ".SelectedFields")
-                ?? JsonConvert.DeserializeObject<List<string>>(Configuration.SelectedFields ?? "null")
-                ?? new List<string>();
+                ?? VstoJira.Api.VstoConstants.requiredExcelFieldsNames.Union( // the fields page's default, for a wizard finished before it
+                    JsonConvert.DeserializeObject<List<string>>(Configuration.SelectedFields ?? "null") ?? new List<string>()).ToList();
             Result = result;
         }
 
